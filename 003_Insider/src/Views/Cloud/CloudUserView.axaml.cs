@@ -1,0 +1,24 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using Insider.ViewModels.Cloud;
+
+namespace Insider.Views.Cloud {
+
+	public partial class CloudUserView : UserControl {
+
+		public CloudUserView() {
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Sets the view model after InitializeComponent so XAML bindings resolve against it.
+		/// </summary>
+		public CloudUserView(CloudUserViewModel viewModel) : this() {
+			DataContext = viewModel;
+		}
+
+		private void InitializeComponent() {
+			AvaloniaXamlLoader.Load(this);
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using Avalonia.Controls;
+using Avalonia.Input.Platform;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using Insider.ViewModels.Cloud;
+
+namespace Insider.Views.Cloud
+{
+	public class DatabaseTokensView : UserControl
+	{
+		public DatabaseTokensView()
+		{
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Sets the view model as DataContext so the XAML reflection bindings resolve.
+		/// </summary>
+		public DatabaseTokensView(DatabaseTokensViewModel viewModel) : this() {
+			DataContext = viewModel;
+		}
+
+		private void InitializeComponent()
+		{
+			AvaloniaXamlLoader.Load(this);
+		}
+
+		/// <summary>
+		/// Copies the selected row's token text; does nothing if no row is selected, the
+		/// DataContext is not a DatabaseTokensViewModel, or the control is not attached to a
+		/// window.
+		/// </summary>
+		private async void OnCopyClicked(object sender, RoutedEventArgs e)
+		{
+			string viewModel = (DataContext as DatabaseTokensViewModel)?.SelectedToken?.Token;
+			var clipboard = TopLevel.GetTopLevel(this)?.Clipboard;
+			if (viewModel != null && clipboard != null)
+			{
+				await clipboard.SetTextAsync(viewModel);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using Avalonia.Controls;
+using BRAVEBEX.Navigation;
+
+namespace BRAVEBEX.Updater.App.Views;
+
+public partial class NewVersionView : UserControl, ISelfScrollingView
+{
+	/// <summary>
+	/// Release notes scroll inside this view's own ScrollViewer.
+	/// </summary>
+	public NewVersionView()
+	{
+		InitializeComponent();
+	}
+}

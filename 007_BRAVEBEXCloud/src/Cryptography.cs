@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace BRAVEBEX.Cloud
+{
+    public static class Cryptography
+    {
+        private static readonly HashAlgorithm algorithm = new SHA256CryptoServiceProvider();
+        private static readonly string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+        private static readonly RandomNumberGenerator rng = RandomNumberGenerator.Create();
+
+        private static int NextIndex(int length)
+        {
+            var buffer = new byte[4];
+            lock (rng)
+                rng.GetBytes(buffer);
+            return (int)(BitConverter.ToUInt32(buffer, 0) % (uint)length);
+        }
+
+        public static string ComputeHash(string input)
+		{
+            var salt = new string(Enumerable.Repeat(chars, 16)
+                .Select(s => s[NextIndex(s.Length)]).ToArray());
+
+            byte[] hash = Encoding.UTF8.GetBytes(input + salt);
+            var hashValue = BitConverter.ToString(algorithm.ComputeHash(hash)).Replace("-", "");
+
+            return hashValue + ":" + salt;
+        }
+
+        public static bool VerifyHash(string pass, string saltedHash)
+        {
+            var temp = saltedHash.Split(':');
+
+            byte[] hash = Encoding.UTF8.GetBytes(pass + temp[1]);
+            byte[] hashBytes = algorithm.ComputeHash(hash);
+
+            var hashValue = temp[0];
+
+            return hashValue == BitConverter.ToString(hashBytes).Replace("-", "");
+        }
+
+        public static string GenerateLogin(string login)
+        {
+            if (login.Length > 12)
+                login = login.Substring(0, 12);
+
+            login += new string(Enumerable.Repeat(chars, 16 - login.Length)
+                .Select(s => s[NextIndex(s.Length)]).ToArray());
+
+            return login.ToUpper();
+        }
+    }
+}
