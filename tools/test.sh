@@ -4,6 +4,11 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 bash tools/db.sh
 dotnet build Insider.sln -nologo -v q
+# The cloud stand-in on fixed test ports with a fresh data folder, stopped when the script ends.
+cloud_data=$(mktemp -d)
+CLOUD_NO_BUILD=1 bash tools/cloud.sh "$cloud_data" 5190 5191
+trap 'kill "$(cat "$cloud_data/server.pid")" 2>/dev/null; rm -rf "$cloud_data"' EXIT
+export INSIDER_CLOUD_URL=http://127.0.0.1:5190 INSIDER_CLOUD_S3_URL=http://127.0.0.1:5191 INSIDER_CLOUD_DATA="$cloud_data"
 out=$(mktemp)
 set +e
 dotnet test tests/Insider.Tests/Insider.Tests.csproj --no-build -nologo 2>&1 | tee "$out"

@@ -1,6 +1,6 @@
 using System;
-using BRAVEBEX.Project.DB;
-using BRAVEBEX.Project.Versioning;
+using QS.Project.DB;
+using QS.Project.Versioning;
 
 namespace BRAVEBEX.ErrorReporting
 {
@@ -31,7 +31,7 @@ namespace BRAVEBEX.ErrorReporting
 		/// Sends a single exception with no user description. A new service is opened and disposed
 		/// for each call, and the call returns the service's result.
 		/// </summary>
-		public bool SendReport (Exception exception, ErrorType errorType = ErrorType.Error) {
+		public bool SendReport (Exception exception, ReportType errorType = ReportType.Error) {
 			using (ErrorReportingService service = new ErrorReportingService ()) {
 				return service.SubmitErrorReport (new SubmitErrorRequest {
 					App = new AppInfo {

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text.RegularExpressions;
-using BRAVEBEX.Project.DB;
-using BRAVEBEX.Project.Versioning;
+using QS.Project.DB;
+using QS.Project.Versioning;
 
 namespace BRAVEBEX.ErrorReporting
 {

@@ -100,6 +100,13 @@ namespace Insider.Views.Bug
             BugTextStyle.Parameter => Brushes.DarkCyan,
             BugTextStyle.SessionName => Brushes.DarkOliveGreen,
             BugTextStyle.Procedure => Brushes.DarkSlateGray,
+            BugTextStyle.Exception or BugTextStyle.Fatal or BugTextStyle.Error => Brushes.Red,
+            BugTextStyle.Warn => Brushes.Orange,
+            BugTextStyle.Info => Brushes.SteelBlue,
+            BugTextStyle.Debug or BugTextStyle.Trace or BugTextStyle.DateTime => Brushes.Gray,
+            BugTextStyle.Sender => Brushes.DarkCyan,
+            BugTextStyle.Machine => Brushes.DarkOliveGreen,
+            BugTextStyle.Process => Brushes.DarkSlateGray,
             _ => null, // Bold/RowHeader — красим только жирностью; Plain — ничего
         };
     }

@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Bug;
 
 namespace Insider.Views.Bug
@@ -8,7 +7,7 @@ namespace Insider.Views.Bug
     /// Code-behind for the bulk status dialog; bindings are reflection-based, so no compiled
     /// DataType is required.
     /// </summary>
-    public class ChangeStatusView : UserControl
+    public partial class ChangeStatusView : UserControl
     {
         public ChangeStatusView()
         {
@@ -23,9 +22,5 @@ namespace Insider.Views.Bug
             DataContext = viewModel;
         }
         
-        private void InitializeComponent()
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }

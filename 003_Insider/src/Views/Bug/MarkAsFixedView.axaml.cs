@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Bug;
 
 namespace Insider.Views.Bug;
@@ -23,8 +22,4 @@ public partial class MarkAsFixedView : UserControl
 		DataContext = viewModel;
 	}
 	
-	private void InitializeComponent()
-	{
-		AvaloniaXamlLoader.Load(this);
-	}
 }

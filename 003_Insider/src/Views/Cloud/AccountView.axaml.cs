@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Cloud;
 
 namespace Insider.Views.Cloud
@@ -20,9 +19,5 @@ namespace Insider.Views.Cloud
 			this.DataContext = viewModel;
 		}
 
-		private void InitializeComponent()
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

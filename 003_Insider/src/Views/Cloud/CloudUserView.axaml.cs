@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Cloud;
 
 namespace Insider.Views.Cloud {
@@ -17,8 +16,5 @@ namespace Insider.Views.Cloud {
 			DataContext = viewModel;
 		}
 
-		private void InitializeComponent() {
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

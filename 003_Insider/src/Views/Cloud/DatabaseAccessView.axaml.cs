@@ -1,10 +1,9 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Cloud;
 
 namespace Insider.Views.Cloud
 {
-	public class DatabaseAccessView : UserControl
+	public partial class DatabaseAccessView : UserControl
 	{
 		/// <summary>
 		/// Parameterless constructor lets the AXAML loader and designer create the view.
@@ -23,9 +22,5 @@ namespace Insider.Views.Cloud
 			DataContext = viewModel;
 		}
 
-		private void InitializeComponent()
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

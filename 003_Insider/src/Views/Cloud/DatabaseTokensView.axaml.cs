@@ -2,12 +2,11 @@ using System;
 using Avalonia.Controls;
 using Avalonia.Input.Platform;
 using Avalonia.Interactivity;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Cloud;
 
 namespace Insider.Views.Cloud
 {
-	public class DatabaseTokensView : UserControl
+	public partial class DatabaseTokensView : UserControl
 	{
 		public DatabaseTokensView()
 		{
@@ -19,11 +18,6 @@ namespace Insider.Views.Cloud
 		/// </summary>
 		public DatabaseTokensView(DatabaseTokensViewModel viewModel) : this() {
 			DataContext = viewModel;
-		}
-
-		private void InitializeComponent()
-		{
-			AvaloniaXamlLoader.Load(this);
 		}
 
 		/// <summary>

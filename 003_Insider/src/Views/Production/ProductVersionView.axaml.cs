@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Production;
 
 namespace Insider.Views.Production;
@@ -19,8 +18,4 @@ public partial class ProductVersionView : UserControl
 		DataContext = viewModel;
 	}
 
-	private void InitializeComponent()
-	{
-		AvaloniaXamlLoader.Load(this);
-	}
 }

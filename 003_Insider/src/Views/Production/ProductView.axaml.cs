@@ -1,12 +1,11 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.ViewModels.Production;
 
 namespace Insider.Views.Production
 {
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Performance", "CA1822:Пометьте члены как статические", Justification = "<Ожидание>")]
-    public class ProductView : UserControl
+    public partial class ProductView : UserControl
     {
         public ProductView()
         {
@@ -23,22 +22,5 @@ namespace Insider.Views.Production
             
         }
 
-        private void InitializeComponent()
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-
-        /// <summary>
-        /// Mirrors the private loader; calling both would load the XAML twice.
-        /// </summary>
-        [global::System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.3.0")]
-        [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
     }
 }

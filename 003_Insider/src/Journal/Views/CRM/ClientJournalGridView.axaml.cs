@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace Insider.Journal.Views.CRM
 {
@@ -13,12 +12,5 @@ namespace Insider.Journal.Views.CRM
 			InitializeComponent();
 		}
 		
-		/// <summary>
-		/// Loads the compiled XAML; without it the grid and its bindings never appear.
-		/// </summary>
-		private void InitializeComponent()
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

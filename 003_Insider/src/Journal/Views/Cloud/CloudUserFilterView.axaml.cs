@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Insider.Journal.ViewModels.Cloud;
 using Avalonia;
 using Avalonia.Data;
@@ -25,9 +24,5 @@ namespace Insider.Journal.Views.Cloud
 			DataContext = viewModel;
 		}
 
-		private void InitializeComponent()
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

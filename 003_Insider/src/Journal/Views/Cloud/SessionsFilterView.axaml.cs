@@ -3,7 +3,7 @@ using Insider.Journal.ViewModels.Cloud;
 
 namespace Insider.Journal.Views.Cloud
 {
-    public class SessionsFilterView : UserControl
+    public partial class SessionsFilterView : UserControl
     {
         /// <summary>
         /// The parameterless constructor lets the markup loader and designer create the view.

@@ -5,17 +5,12 @@ namespace Insider.Journal.Views.Cloud
 	public partial class SessionsJournalGridView : UserControl
 	{
 		/// <summary>
-		/// Builds the grid from the paired AXAML; its x:DataType expects a SessionsJournalNode data
-		/// context exposing Rows.
+		/// Builds the grid from the paired AXAML; its x:DataType expects a SessionsJournalViewModel data
+		/// context exposing Items.
 		/// </summary>
 		public SessionsJournalGridView()
 		{
 			this.InitializeComponent();
-		}
-		
-		private void InitializeComponent()
-		{
-			Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
 		}
 	}
 }

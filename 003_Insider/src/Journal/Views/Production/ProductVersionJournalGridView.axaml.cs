@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace Insider.Journal.Views.Production
 {
@@ -13,12 +12,5 @@ namespace Insider.Journal.Views.Production
 			InitializeComponent();
 		}
 
-		/// <summary>
-		/// Load must run before any named control like dataGrid is accessed.
-		/// </summary>
-		private void InitializeComponent()
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }
