@@ -21,3 +21,6 @@ CREATE DATABASE insider_test CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
 SQL
 schema=004_Insider/src/Schema/insider.sql
 if [ -f "$schema" ]; then mariadb -uroot insider_test < "$schema"; fi
+# A hosted "client database" for the tests that reach one through a server's service login.
+mariadb -uroot -e "DROP DATABASE IF EXISTS insider_client_test; CREATE DATABASE insider_client_test CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;"
+mariadb -uroot insider_client_test < stubs/CloudServer/client_database.sql

@@ -18,7 +18,6 @@ using BRAVEBEX.Launcher.Views;
 using QS.Project;
 using QS.Project.Converters;
 using QS.Project.Versioning.ViewModels;
-using QS.ViewModels.Resolve;
 namespace Insider
 {
 	public partial class InsiderApp : Application

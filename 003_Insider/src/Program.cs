@@ -17,8 +17,6 @@ using BRAVEBEX.Updater.App.Views;
 using QS.Dialog;
 using ReactiveUI.Avalonia;
 using Avalonia.Fonts.Inter;
-using QS.Project.Avalonia;
-using QS.Project.Desktop;
 using QS.Configuration;
 using System.Reflection;
 using QS.DbManagement.Responces;

@@ -1,5 +1,5 @@
 using Avalonia.Controls;
-using BRAVEBEX.Navigation;
+using QS.Navigation;
 
 namespace BRAVEBEX.Updater.App.Views;
 

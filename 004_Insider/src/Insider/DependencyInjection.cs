@@ -41,7 +41,7 @@ using QS.ViewModels;
 
 namespace Insider
 {
-	public static class DependencyInjection
+	public static partial class DependencyInjection
 	{
 		
 		/// <summary>

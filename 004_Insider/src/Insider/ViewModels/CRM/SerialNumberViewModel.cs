@@ -332,7 +332,7 @@ namespace Insider.ViewModels.CRM {
 			Entity.Client = entityToCopyFrom.Client;
 			PrivateSNDecoder decoder = new PrivateSNDecoder() { Number = entityToCopyFrom.Number };
 			Product = UoW.GetById<Product>((int)decoder.ProductId);
-			ProductEdition = UoW.GetById<ProductEdition>((int)decoder.EditionId);
+			ProductEdition = Product?.Editions.FirstOrDefault(e => e.CodeNumber == decoder.EditionId);
 			Users = decoder.Users;
 			Employees = decoder.Employees;
 			// Rebuilds the feature list from the decoded bit mask, skipping None. Assigning a new

@@ -43,6 +43,7 @@ namespace Insider.ViewModels.Cloud {
 				// value to null.
 				Entity.NotifyByDays = value ? (Entity.NotifyByDays ?? 30) : (int?)null;
 				OnPropertyChanged(nameof(IsNotify));
+				OnPropertyChanged(nameof(NotifyByDays));
 			}
 		}
 

@@ -101,7 +101,7 @@ namespace Insider.Journal.ViewModels.CRM
 					item.Users = decoder.Users;
 					item.Employees = decoder.Employees;
 					// Edition stays null when the product or edition id is not in the loaded list.
-					item.Edition = products.FirstOrDefault(x => x.Id == decoder.ProductId)?.Editions.FirstOrDefault(x => x.Id == decoder.EditionId)?.Name;
+					item.Edition = products.FirstOrDefault(x => x.Id == decoder.ProductId)?.Editions.FirstOrDefault(x => x.CodeNumber == decoder.EditionId)?.Name;
 				}
 			}
 		}

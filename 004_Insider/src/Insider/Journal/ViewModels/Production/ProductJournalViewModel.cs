@@ -8,7 +8,6 @@ using BRAVEBEX.Inside.Domain.Production;
 using QS.Journal;
 using QS.Journal.Search;
 using QS.Navigation;
-using QS.Project.Journal.EntitySelector;
 using QS.Project.Services;
 using QS.Permissions;
 using NHibernate;

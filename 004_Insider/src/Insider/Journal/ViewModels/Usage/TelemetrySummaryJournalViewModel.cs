@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Insider.Repository.Usage;
-using Insider.ViewModels.Usage;
 using NHibernate.Criterion;
 using QS.Dialog;
 using QS.DomainModel.NotifyChange;

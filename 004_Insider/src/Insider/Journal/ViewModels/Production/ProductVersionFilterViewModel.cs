@@ -2,7 +2,6 @@ using System;
 using QS.DomainModel.Entity;
 using QS.DomainModel.NotifyChange;
 using QS.DomainModel.UoW;
-using BRAVEBEX.Inside.Domain.Pacage;
 using BRAVEBEX.Inside.Domain.Production;
 using QS.Journal;
 using QS.Navigation;
@@ -10,7 +9,7 @@ using Autofac;
 using QS.Project.Journal;
 using QS.ViewModels.Control.EEVM;
 
-namespace Insider.Journal.ViewModels.Usage
+namespace Insider.Journal.ViewModels.Production
 {
 	public class ProductVersionFilterViewModel : JournalFilterViewModelBase<ProductVersionFilterViewModel>
 	{

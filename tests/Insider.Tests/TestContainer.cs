@@ -1,0 +1,41 @@
+using System;
+using System.Threading.Tasks;
+using Autofac;
+using Autofac.Extensions.DependencyInjection;
+using Insider.Tools.Logo;
+using Microsoft.Extensions.DependencyInjection;
+using QS.Dialog;
+using QS.Navigation;
+using QS.Project.DB;
+
+namespace Insider.Tests
+{
+	/// <summary>
+	/// The program's container (Insider.DependencyInjection) on the test database, with answers in place of the
+	/// dialogs' UI services: every question is answered yes, no file is picked, nothing is opened.
+	/// </summary>
+	public static class TestContainer
+	{
+		public static IContainer Build()
+		{
+			var services = new ServiceCollection();
+			services.AddDatabaseSettings(new DatabaseConnectionSettings(TestSettings.ConnectionString))
+				.AddClassConfig("insider", Guid.NewGuid().ToString());
+			var builder = new ContainerBuilder();
+			builder.Populate(services);
+			builder.AutofacStartupConfig().AutofacClassConfig();
+			builder.RegisterType<Answers>().As<IInteractiveService>().As<ILogoFilePicker>().As<INavigationManager>();
+			return builder.Build();
+		}
+
+		class Answers : IInteractiveService, ILogoFilePicker, INavigationManager
+		{
+			public bool Question(string message, string title = null) => true;
+			public void ShowMessage(ImportanceLevel level, string message, string title = null) { }
+			public Task<string> PickImageAsync(string title) => Task.FromResult<string>(null);
+			public IPage<T> OpenViewModel<T>(IDialogViewModel master = null) => throw new NotSupportedException();
+			public IPage<T> OpenViewModel<T, TArg>(IDialogViewModel master, TArg arg) => throw new NotSupportedException();
+			public bool AskClosePage(IPage page, CloseSource source = CloseSource.ClosePage) => throw new NotSupportedException();
+		}
+	}
+}
