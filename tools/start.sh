@@ -6,6 +6,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash tools/db.sh
+# The desktop's opener, for the links the program opens.
+command -v xdg-open >/dev/null || DEBIAN_FRONTEND=noninteractive apt-get install -y -qq xdg-utils >/dev/null
 if ! mariadb -uroot -e "USE insider" 2>/dev/null; then
 	mariadb -uroot -e "CREATE DATABASE insider CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci"
 	mariadb -uroot insider < 004_Insider/src/Schema/insider.sql

@@ -28,7 +28,7 @@ namespace Insider
 		/// <summary>
 		/// The main container as the program runs it; the tests build theirs here too.
 		/// </summary>
-		public static IContainer BuildMainContainer(string connectionString, string login, string sessionId)
+		public static IContainer BuildMainContainer(string connectionString, string login, string sessionId, System.Action<ContainerBuilder> overrides = null)
 		{
 			var services = new ServiceCollection();
 			services.AddDatabaseSettings(new DatabaseConnectionSettings(connectionString))
@@ -39,6 +39,7 @@ namespace Insider
 				.AutofacClassConfig()
 				.AddInsiderNavigation();
 			builder.RegisterType<AvaloniaLogoFilePicker>().As<ILogoFilePicker>();
+			overrides?.Invoke(builder);
 			return builder.Build();
 		}
 	}

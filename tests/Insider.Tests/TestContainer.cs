@@ -1,31 +1,22 @@
 using System;
 using System.Threading.Tasks;
 using Autofac;
-using Autofac.Extensions.DependencyInjection;
 using Insider.Tools.Logo;
-using Microsoft.Extensions.DependencyInjection;
 using QS.Dialog;
 using QS.Navigation;
-using QS.Project.DB;
 
 namespace Insider.Tests
 {
 	/// <summary>
-	/// The program's container (Insider.DependencyInjection) on the test database, with answers in place of the
+	/// The program's container (InsiderApp.BuildMainContainer) on the test database, with answers in place of the
 	/// dialogs' UI services: every question is answered yes, no file is picked, nothing is opened.
 	/// </summary>
 	public static class TestContainer
 	{
 		public static IContainer Build()
 		{
-			var services = new ServiceCollection();
-			services.AddDatabaseSettings(new DatabaseConnectionSettings(TestSettings.ConnectionString))
-				.AddClassConfig("insider", Guid.NewGuid().ToString());
-			var builder = new ContainerBuilder();
-			builder.Populate(services);
-			builder.AutofacStartupConfig().AutofacClassConfig();
-			builder.RegisterType<Answers>().As<IInteractiveService>().As<ILogoFilePicker>().As<INavigationManager>();
-			return builder.Build();
+			return InsiderApp.BuildMainContainer(TestSettings.ConnectionString, "insider", Guid.NewGuid().ToString(),
+				builder => builder.RegisterType<Answers>().As<IInteractiveService>().As<ILogoFilePicker>().As<INavigationManager>());
 		}
 
 		class Answers : IInteractiveService, ILogoFilePicker, INavigationManager

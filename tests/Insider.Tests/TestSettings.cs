@@ -1,4 +1,8 @@
 using System;
+using Xunit;
+
+// The tests share one database and the journals' UI hook: they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Insider.Tests
 {

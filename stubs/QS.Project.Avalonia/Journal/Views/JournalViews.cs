@@ -43,7 +43,7 @@ namespace QS.Journal.Views
 						viewModel.RowActivated(row.DataContext);
 				};
 				if(viewModel.PopupActionsList.Count > 0)
-					dataGrid.ContextMenu = new ContextMenu { ItemsSource = viewModel.PopupActionsList.Select(MenuItemFor).ToList() };
+					dataGrid.ContextFlyout = new MenuFlyout { ItemsSource = viewModel.PopupActionsList.Select(MenuItemFor).ToList() };
 			}
 			viewModel.PropertyChanged += (s, e) => {
 				if(e.PropertyName == nameof(IJournalViewModel.JournalFilter) || e.PropertyName == nameof(IJournalViewModel.ButtonActionsViewModel))
