@@ -108,6 +108,24 @@ namespace Insider.Tests.Program
 		});
 
 		[Fact]
+		public void DocumentationOpensItsLinkWithTheDesktopOpener() => Run((container, window, manager) => {
+			string folder = Directory.CreateTempSubdirectory().FullName, opened = Path.Combine(folder, "opened"), path = Environment.GetEnvironmentVariable("PATH");
+			File.WriteAllText(Path.Combine(folder, "xdg-open"), $"#!/bin/sh\necho \"$1\" > {opened}.part && mv {opened}.part {opened}\n");
+			File.SetUnixFileMode(Path.Combine(folder, "xdg-open"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+			Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+			try {
+				Click(window, "documentationMenuItem");
+				for(int i = 0; i < 100 && !File.Exists(opened); i++)
+					Thread.Sleep(100);
+				Assert.StartsWith("https://", File.ReadAllText(opened));
+			}
+			finally {
+				Environment.SetEnvironmentVariable("PATH", path);
+				Directory.Delete(folder, true);
+			}
+		});
+
+		[Fact]
 		public void UnexpectedErrorShowsReportAndSendFilesIt() => Run((container, window, manager) => {
 			string marker = Guid.NewGuid().ToString("N");
 			ErrorReportWindow report = null;
