@@ -4,6 +4,7 @@ using Autofac;
 using Insider.Tools.Logo;
 using QS.Dialog;
 using QS.Navigation;
+using QS.Project.Domain;
 
 namespace Insider.Tests
 {
@@ -18,6 +19,10 @@ namespace Insider.Tests
 			return InsiderApp.BuildMainContainer(TestSettings.ConnectionString, "insider", Guid.NewGuid().ToString(),
 				builder => builder.RegisterType<Answers>().As<IInteractiveService>().As<ILogoFilePicker>().As<INavigationManager>());
 		}
+
+		/// <summary>An entity dialog in its own scope, as the navigation opens it (its own unit of work).</summary>
+		public static T Dialog<T>(IContainer container, IEntityUoWBuilder builder) =>
+			container.BeginLifetimeScope().Resolve<T>(new TypedParameter(typeof(IEntityUoWBuilder), builder));
 
 		class Answers : IInteractiveService, ILogoFilePicker, INavigationManager
 		{

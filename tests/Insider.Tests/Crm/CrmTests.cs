@@ -16,13 +16,13 @@ using QS.Project.Domain;
 using Workwear.Tools.Features;
 using Xunit;
 
+using static Insider.Tests.TestContainer;
+
 namespace Insider.Tests.Crm
 {
 	// "CRM": Клиенты and Серийные номера, through their journals and dialogs.
 	public class CrmTests
 	{
-		static T Dialog<T>(IContainer container, IEntityUoWBuilder builder) => container.BeginLifetimeScope().Resolve<T>(new TypedParameter(typeof(IEntityUoWBuilder), builder));
-
 		[Fact]
 		public async Task ClientIsFoundByNotificationEmailAndDeletedWithItsAccountsAndSerials()
 		{

@@ -16,6 +16,8 @@ using QS.DomainModel.UoW;
 using QS.Project.Domain;
 using Xunit;
 
+using static Insider.Tests.TestContainer;
+
 namespace Insider.Tests.Production
 {
 	// "Программы": Продукты, Версии and Ошибки, through their journals and dialogs.
@@ -26,8 +28,6 @@ namespace Insider.Tests.Production
 			public string Text;
 			public void SetText(string text) => Text = text;
 		}
-
-		static T Dialog<T>(IContainer container, IEntityUoWBuilder builder) => container.BeginLifetimeScope().Resolve<T>(new TypedParameter(typeof(IEntityUoWBuilder), builder));
 
 		static async Task Until(Func<bool> done)
 		{
