@@ -66,7 +66,9 @@ namespace Insider.Tests.Program
 				builder => builder.RegisterInstance(answers).As<IInteractiveService>());
 			var window = container.Resolve<MainWindow>(new NamedParameter("baseTitle", "тест"));
 			window.Show();
-			test(container, window, (AvaloniaNavigationManager)window.FindControl<NavigationManagerView>("navigationManagerView").DataContext);
+			// Closed as the program closes it, so the pages stop loading before the container goes.
+			try { test(container, window, (AvaloniaNavigationManager)window.FindControl<NavigationManagerView>("navigationManagerView").DataContext); }
+			finally { window.Close(); }
 		}, CancellationToken.None).GetAwaiter().GetResult();
 
 		// Runs what a click on the menu item runs.
