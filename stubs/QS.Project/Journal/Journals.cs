@@ -320,7 +320,6 @@ namespace QS.Journal
 			ThreadDataLoader = new ThreadDataLoader<TNode>(unitOfWorkFactory);
 			ThreadDataLoader.AddQuery(ItemsQuery);
 			DataLoader = ThreadDataLoader;
-			CreateButtonActionsViewModel();
 			CreateNodeActions();
 		}
 
@@ -348,11 +347,11 @@ namespace QS.Journal
 
 		void OpenDialog(IEntityUoWBuilder builder) => NavigationManager.OpenViewModel<TEntityViewModel, IEntityUoWBuilder>(this, builder);
 
+		/// <summary>Each deletion commits and so reloads the journal through the change watcher.</summary>
 		void Delete(IEnumerable<TNode> nodes)
 		{
 			foreach(var node in nodes.ToArray())
 				deleteEntityService.DeleteEntity<TEntity>(node.GetId());
-			Refresh();
 		}
 	}
 }

@@ -46,6 +46,8 @@ namespace Insider.Tests.Crm
 			await journal.LoadingTask;
 			journal.SelectedItems = new object[] { Assert.Single(journal.Items) };
 			journal.ButtonActionsViewModel.Actions.Single(a => a.Title == "Удалить").Execute();
+			await journal.LoadingTask;
+			Assert.Empty(journal.Items);
 
 			using var connection = new MySqlConnection(TestSettings.ConnectionString);
 			Assert.Equal(0, connection.ExecuteScalar<int>("SELECT (SELECT COUNT(*) FROM clients WHERE id = @id) + (SELECT COUNT(*) FROM accounts WHERE login = @tag)"
