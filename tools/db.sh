@@ -1,6 +1,5 @@
 #!/usr/bin/env bash
-# Makes sure a local MariaDB (Debian's package) runs, with the login `insider`/`insider`
-# and a fresh test database `insider_test` holding Insider's schema.
+# Makes sure a local MariaDB (Debian's package) runs, with the login `insider`/`insider`.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 if ! command -v mariadbd >/dev/null 2>&1; then
@@ -16,11 +15,4 @@ CREATE USER IF NOT EXISTS 'insider'@'localhost' IDENTIFIED BY 'insider';
 CREATE USER IF NOT EXISTS 'insider'@'127.0.0.1' IDENTIFIED BY 'insider';
 GRANT ALL PRIVILEGES ON *.* TO 'insider'@'localhost' WITH GRANT OPTION;
 GRANT ALL PRIVILEGES ON *.* TO 'insider'@'127.0.0.1' WITH GRANT OPTION;
-DROP DATABASE IF EXISTS insider_test;
-CREATE DATABASE insider_test CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
 SQL
-schema=004_Insider/src/Schema/insider.sql
-if [ -f "$schema" ]; then mariadb -uroot insider_test < "$schema"; fi
-# A hosted "client database" for the tests that reach one through a server's service login.
-mariadb -uroot -e "DROP DATABASE IF EXISTS insider_client_test; CREATE DATABASE insider_client_test CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;"
-mariadb -uroot insider_client_test < stubs/CloudServer/client_database.sql

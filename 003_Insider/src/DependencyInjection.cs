@@ -11,7 +11,7 @@ using QS.Project.Versioning.ViewModels;
 using Insider.Journal.Views.CRM;
 namespace Insider
 {
-	public static partial class DependencyInjection
+	internal static class DependencyInjection
 	{
 		/// <summary>
 		/// Navigation scans the update-view and CRM-journal assemblies for views; journal, search

@@ -16,15 +16,6 @@ namespace CloudServer
 			this.data = data;
 		}
 
-		public override Task<UserAccessBaseCountResponse> UserAccessBaseCount(UserAccessBaseCountRequest request, ServerCallContext context) =>
-			Task.FromResult(new UserAccessBaseCountResponse());
-
-		public override Task<CloseSessionResponse> CloseSession(CloseSessionRequest request, ServerCallContext context) =>
-			Task.FromResult(new CloseSessionResponse());
-
-		public override Task<CreateUserInBaseResponse> CreateUserInBase(CreateUserInBaseRequest request, ServerCallContext context) =>
-			Task.FromResult(new CreateUserInBaseResponse());
-
 		/// <summary>Holds the stream open while the client lives, noting the session every 10 seconds.</summary>
 		public override async Task Alive(AliveRequest request, IServerStreamWriter<AliveResponse> responseStream, ServerCallContext context)
 		{

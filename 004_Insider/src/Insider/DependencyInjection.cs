@@ -41,7 +41,7 @@ using QS.ViewModels;
 
 namespace Insider
 {
-	public static partial class DependencyInjection
+	public static class DependencyInjection
 	{
 		
 		/// <summary>

@@ -34,7 +34,7 @@ namespace QS.Project.Converters
 				return null;
 			if(Guid.TryParse((string)value, out var guid))
 				return guid;
-			return new BindingNotification(new FormatException("Неверный формат Guid."), BindingErrorType.DataValidationError);
+			return new BindingNotification(new DataValidationException("Неверный формат Guid."), BindingErrorType.DataValidationError);
 		}
 	}
 
@@ -63,7 +63,7 @@ namespace QS.Project.Converters
 		{
 			if(Regex.IsMatch(value as string ?? String.Empty, Pattern ?? String.Empty))
 				return value;
-			return new BindingNotification(new FormatException(ErrorMessage), BindingErrorType.DataValidationError);
+			return new BindingNotification(new DataValidationException(ErrorMessage), BindingErrorType.DataValidationError);
 		}
 	}
 

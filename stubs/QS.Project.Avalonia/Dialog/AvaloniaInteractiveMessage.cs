@@ -1,4 +1,4 @@
-// Stand-in for QS.Dialog's Avalonia services: modal message boxes (work without a container) and the clipboard.
+// Stand-in for QS.Dialog's Avalonia services: message boxes (work without a container) and the clipboard.
 using System.Linq;
 using Avalonia;
 using Avalonia.Controls;
@@ -11,9 +11,20 @@ namespace QS.Dialog
 {
 	public class AvaloniaInteractiveMessage : IInteractiveService
 	{
+		/// <summary>Shows the box modal to the active window without holding the caller (it may be inside a layout pass);
+		/// with no window shown yet (a start error) it waits until the box is closed.</summary>
 		public void ShowMessage(ImportanceLevel level, string message, string title = null)
 		{
-			Ask(title ?? (level == ImportanceLevel.Error ? "Ошибка" : level == ImportanceLevel.Warning ? "Предупреждение" : "Информация"), message, "OK");
+			title ??= level == ImportanceLevel.Error ? "Ошибка" : level == ImportanceLevel.Warning ? "Предупреждение" : "Информация";
+			if(!Dispatcher.UIThread.CheckAccess()) {
+				Dispatcher.UIThread.Post(() => ShowMessage(level, message, title));
+				return;
+			}
+			var owner = AvaloniaWindows.Owner();
+			if(owner != null && owner.IsVisible)
+				Box(title, message, _ => { }, "OK").ShowDialog(owner);
+			else
+				Ask(title, message, "OK");
 		}
 
 		public bool Question(string message, string title = null) => Ask(title ?? "Вопрос", message, "Да", "Нет");
@@ -24,18 +35,24 @@ namespace QS.Dialog
 			if(!Dispatcher.UIThread.CheckAccess())
 				return Dispatcher.UIThread.Invoke(() => Ask(title, message, answers));
 			bool result = false;
+			AvaloniaWindows.RunModal(Box(title, message, first => result = first, answers));
+			return result;
+		}
+
+		/// <summary>The box; a button tells answered whether it is the first one, then closes the box.</summary>
+		static Window Box(string title, string message, System.Action<bool> answered, params string[] answers)
+		{
 			var window = new Window { Title = title, SizeToContent = SizeToContent.WidthAndHeight, CanResize = false, ShowInTaskbar = false, WindowStartupLocation = WindowStartupLocation.CenterOwner };
 			var buttons = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 6, HorizontalAlignment = HorizontalAlignment.Right };
 			foreach(var answer in answers) {
 				var button = new Button { Content = answer, MinWidth = 80, HorizontalContentAlignment = HorizontalAlignment.Center };
 				bool first = answer == answers[0];
-				button.Click += (s, e) => { result = first; window.Close(); };
+				button.Click += (s, e) => { answered(first); window.Close(); };
 				buttons.Children.Add(button);
 			}
 			window.Content = new StackPanel { Margin = new Thickness(16), Spacing = 16, Children = {
 				new SelectableTextBlock { Text = message, TextWrapping = Avalonia.Media.TextWrapping.Wrap, MaxWidth = 520 }, buttons } };
-			AvaloniaWindows.RunModal(window);
-			return result;
+			return window;
 		}
 	}
 

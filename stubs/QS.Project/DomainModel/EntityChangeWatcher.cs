@@ -7,42 +7,41 @@ namespace QS.DomainModel.NotifyChange
 {
 	/// <summary>
 	/// Journals subscribe here to reload after a commit.
-	/// BatchSubscribe(handler, types): handler gets the changed types of each commit that touched one of <paramref name="types"/>
-	/// (any type when none is given). Unsubscribe(subscriber) removes every handler whose Target is subscriber.
+	/// BatchSubscribe(handler): handler gets the changed types of each commit.
+	/// Unsubscribe(subscriber) removes every handler whose Target is subscriber.
 	/// Handlers run on the committing thread.
 	/// </summary>
 	public interface IEntityChangeWatcher
 	{
-		void BatchSubscribe(Action<IEnumerable<Type>> handler, params Type[] types);
+		void BatchSubscribe(Action<IEnumerable<Type>> handler);
 		void Unsubscribe(object subscriber);
 		void NotifyChanged(IEnumerable<Type> changedTypes);
 	}
 
 	public class EntityChangeWatcher : IEntityChangeWatcher
 	{
-		readonly List<(Action<IEnumerable<Type>> handler, Type[] types)> subscriptions = new List<(Action<IEnumerable<Type>>, Type[])>();
+		readonly List<Action<IEnumerable<Type>>> subscriptions = new List<Action<IEnumerable<Type>>>();
 
-		public void BatchSubscribe(Action<IEnumerable<Type>> handler, params Type[] types)
+		public void BatchSubscribe(Action<IEnumerable<Type>> handler)
 		{
 			lock(subscriptions)
-				subscriptions.Add((handler, types));
+				subscriptions.Add(handler);
 		}
 
 		public void Unsubscribe(object subscriber)
 		{
 			lock(subscriptions)
-				subscriptions.RemoveAll(s => s.handler.Target == subscriber);
+				subscriptions.RemoveAll(handler => handler.Target == subscriber);
 		}
 
 		public void NotifyChanged(IEnumerable<Type> changedTypes)
 		{
 			var changed = changedTypes.ToArray();
-			(Action<IEnumerable<Type>> handler, Type[] types)[] list;
+			Action<IEnumerable<Type>>[] list;
 			lock(subscriptions)
 				list = subscriptions.ToArray();
-			foreach(var s in list)
-				if(s.types.Length == 0 || changed.Any(c => s.types.Any(t => t.IsAssignableFrom(c))))
-					s.handler(changed);
+			foreach(var handler in list)
+				handler(changed);
 		}
 	}
 }

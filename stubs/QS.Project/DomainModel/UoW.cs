@@ -20,7 +20,6 @@ namespace QS.DomainModel.UoW
 		T GetById<T>(int id);
 		IList<T> GetById<T>(IEnumerable<int> ids);
 		void Save(object entity);
-		void Delete(object entity);
 		void Commit();
 	}
 
@@ -57,12 +56,6 @@ namespace QS.DomainModel.UoW
 		public void Save(object entity)
 		{
 			Session.SaveOrUpdate(entity);
-			changed.Add(NHibernateUtil.GetClass(entity));
-		}
-
-		public void Delete(object entity)
-		{
-			Session.Delete(entity);
 			changed.Add(NHibernateUtil.GetClass(entity));
 		}
 

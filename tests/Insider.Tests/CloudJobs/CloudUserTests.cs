@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Autofac;
+using BRAVEBEX.Cloud;
 using BRAVEBEX.Inside.Domain.Cloud;
 using Dapper;
 using Insider.Journal.ViewModels.Cloud;
@@ -47,8 +48,9 @@ namespace Insider.Tests.CloudJobs
 
 			Assert.Equal(1, hosted.ExecuteScalar<int>("SELECT admin FROM users WHERE login = UPPER(@login)", new { login }));
 			string hash = connection.ExecuteScalar<string>("SELECT password_hash FROM cloud_users WHERE id = @Id", new { vm.Entity.Id });
-			Assert.False(string.IsNullOrEmpty(hash));
 			Assert.DoesNotContain("secret", hash);
+			Assert.True(Cryptography.VerifyHash("secret", hash));
+			Assert.False(Cryptography.VerifyHash("secreT", hash));
 
 			var users = pages.Scope.Resolve<CloudUserJournalViewModel>();
 			users.Filter.Account = vm.Entity.Account;

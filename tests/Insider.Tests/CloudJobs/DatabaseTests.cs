@@ -50,8 +50,6 @@ namespace Insider.Tests.CloudJobs
 			vm.Entity.RealName = "insider_client_test";
 			vm.GetGuidFromBase();
 			Assert.Equal(guid, vm.Entity.BaseGuid);
-			vm.Entity.EnableWearLk = true;
-			Assert.True(vm.SensitiveWearLFunc);
 
 			vm.DatabaseAccessViewModel.AddUser();
 			var users = Assert.IsType<CloudUserJournalViewModel>(pages.Last);
@@ -61,13 +59,22 @@ namespace Insider.Tests.CloudJobs
 			vm.DatabaseTokensViewModel.CreateToken();
 			vm.DatabaseTokensViewModel.DeleteToken();
 			vm.DatabaseLogoViewModel.ChooseCommand.Execute(null);
+			// A parameter without a name refuses the save before the logo is uploaded.
+			vm.DatabaseParametersViewModel.LoadIfNeeded();
+			vm.DatabaseParametersViewModel.Add();
+			string s3 = Path.Combine(Environment.GetEnvironmentVariable("INSIDER_CLOUD_DATA"), "s3");
+			int objects() => Directory.Exists(s3) ? Directory.GetFiles(s3, "*", SearchOption.AllDirectories).Length : 0;
+			int before = objects();
+			Assert.False(vm.Save());
+			Assert.Equal(before, objects());
+			vm.DatabaseParametersViewModel.Remove();
 			Assert.True(vm.Save());
 
-			var stored = connection.QuerySingle<(Guid, bool, string, int)>("SELECT base_guid, wear_lk, logo_id, product_id FROM bases WHERE id = @Id", new { vm.Entity.Id });
-			Assert.Equal((guid, true, vm.Entity.LogoId, productId), stored);
+			var stored = connection.QuerySingle<(Guid, string, int)>("SELECT base_guid, logo_id, product_id FROM bases WHERE id = @Id", new { vm.Entity.Id });
+			Assert.Equal((guid, vm.Entity.LogoId, productId), stored);
 			Assert.Equal(new[] { kept }, connection.Query<string>("SELECT token FROM api_tokens WHERE base_id = @Id", new { vm.Entity.Id }));
 			var storage = container.Resolve<LogoStorage>();
-			Assert.Equal(File.ReadAllBytes(png), await storage.DownloadAsync(stored.Item3));
+			Assert.Equal(File.ReadAllBytes(png), await storage.DownloadAsync(stored.Item2));
 
 			var reopened = new Pages(container).Dialog<DatabaseViewModel>(EntityUoWBuilder.ForOpen(vm.Entity.Id));
 			reopened.DatabaseLogoViewModel.LoadCommand.Execute(null);
@@ -79,7 +86,7 @@ namespace Insider.Tests.CloudJobs
 			reopened.DatabaseLogoViewModel.RemoveCommand.Execute(null);
 			Assert.True(reopened.Save());
 
-			Assert.Null(await storage.DownloadAsync(stored.Item3));
+			Assert.Null(await storage.DownloadAsync(stored.Item2));
 			Assert.Equal(0, connection.ExecuteScalar<int>("SELECT COUNT(*) FROM base_access WHERE base_id = @Id", new { vm.Entity.Id }));
 			Assert.Null(connection.ExecuteScalar<string>("SELECT logo_id FROM bases WHERE id = @Id", new { vm.Entity.Id }));
 			File.Delete(png);

@@ -21,7 +21,7 @@ namespace Insider.ViewModels.Cloud
 {
 	/// <summary>
 	/// Edit dialog for a hosted database. Its tabs (logo, access, tokens, parameters) are child view
-	/// models that work on this dialog's entity; Save applies the logo and the parameters first.
+	/// models that work on this dialog's entity; Save applies the parameters and the logo first.
 	/// </summary>
 	public class DatabaseViewModel : EntityDialogViewModelBase<Database>
 	{
@@ -119,14 +119,15 @@ namespace Insider.ViewModels.Cloud
 		}
 
 		/// <summary>
-		/// The logo is uploaded before the base save so the new LogoId is stored with it; the
+		/// The parameters are checked and written first, so a refused parameter list uploads no logo; the
+		/// logo is uploaded before the base save so the new LogoId is stored with it; the
 		/// replaced logo is deleted only after the save.
 		/// </summary>
 		public override bool Save()
 		{
 			try {
-				DatabaseLogoViewModel.Apply();
 				DatabaseParametersViewModel.Apply();
+				DatabaseLogoViewModel.Apply();
 			} catch(Exception ex) {
 				logger.Error(ex, "Не удалось сохранить логотип или параметры базы.");
 				interactive.ShowMessage(ImportanceLevel.Error, ex.Message);
