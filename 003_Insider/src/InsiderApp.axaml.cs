@@ -82,9 +82,10 @@ namespace Insider
 					logger.Info($">>> needLauncher: {flag}");
 					if (flag) {
 						logger.Info(">>> Нужен лаунчер. Показываем окно лаунчера.");
-						// While the launcher is up, closing it must not end the process, because
-						// the main window is opened after it closes. Shutdown then has to be
-						// explicit until the mode is switched back.
+						// While the launcher is up, closing it must not end the process by itself,
+						// because the main window takes over from it. Shutdown then has to be
+						// explicit until the mode is switched back; the launcher's Closed handler
+						// issues it when no main window took over.
 						desktop.ShutdownMode = ShutdownMode.OnExplicitShutdown;
 						logger.Info($">>> ShutdownMode изменён на: {desktop.ShutdownMode}");
 						BRAVEBEX.Launcher.Views.MainWindow launcherWindow = Program.startupServiceProvider.GetRequiredService<BRAVEBEX.Launcher.Views.MainWindow>();
@@ -92,6 +93,10 @@ namespace Insider
 						desktop.MainWindow = launcherWindow;
 						launcherWindow.Closed += delegate {
 							logger.Info(">>> Лаунчер закрылся!");
+							// Closed without a login (or the main window failed): nothing else is
+							// shown, so the program ends.
+							if (desktop.MainWindow == launcherWindow)
+								desktop.Shutdown();
 						};
 						launcherWindow.Show();
 						logger.Info($">>> Лаунчер показан. IsVisible: {launcherWindow.IsVisible}");

@@ -179,8 +179,9 @@ namespace Insider
 				// throw.
 				foreach(var page in navigationManager.Pages.ToList()) {
 					// Each page is asked to close with CloseSource.App, so a page that refuses
-					// does not stop the others from being asked.
-					navigationManager.AskClosePage(page, CloseSource.App);
+					// does not stop the others from being asked; it keeps the window open.
+					if(!navigationManager.AskClosePage(page, CloseSource.App))
+						e.Cancel = true;
 				}
 			}
 		}

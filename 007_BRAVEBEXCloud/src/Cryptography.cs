@@ -25,7 +25,10 @@ namespace BRAVEBEX.Cloud
                 .Select(s => s[NextIndex(s.Length)]).ToArray());
 
             byte[] hash = Encoding.UTF8.GetBytes(input + salt);
-            var hashValue = BitConverter.ToString(algorithm.ComputeHash(hash)).Replace("-", "");
+            byte[] hashBytes;
+            lock (algorithm)
+                hashBytes = algorithm.ComputeHash(hash);
+            var hashValue = BitConverter.ToString(hashBytes).Replace("-", "");
 
             return hashValue + ":" + salt;
         }
@@ -35,7 +38,9 @@ namespace BRAVEBEX.Cloud
             var temp = saltedHash.Split(':');
 
             byte[] hash = Encoding.UTF8.GetBytes(pass + temp[1]);
-            byte[] hashBytes = algorithm.ComputeHash(hash);
+            byte[] hashBytes;
+            lock (algorithm)
+                hashBytes = algorithm.ComputeHash(hash);
 
             var hashValue = temp[0];
 

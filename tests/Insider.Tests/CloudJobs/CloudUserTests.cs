@@ -60,5 +60,9 @@ namespace Insider.Tests.CloudJobs
 			Assert.True(vm.Save());
 			Assert.Equal(0, connection.ExecuteScalar<int>("SELECT COUNT(*) FROM base_access WHERE user_id = @Id", new { vm.Entity.Id }));
 		}
+
+		[Fact]
+		public void PasswordsHashedOnSeveralThreadsAtOnceStillVerify()
+			=> Parallel.For(0, 20000, i => Assert.True(Cryptography.VerifyHash("secret" + i, Cryptography.ComputeHash("secret" + i))));
 	}
 }

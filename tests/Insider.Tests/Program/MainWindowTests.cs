@@ -42,7 +42,8 @@ namespace Insider.Tests.Program
 		class Answers : IInteractiveService
 		{
 			public int Questions;
-			public bool Question(string message, string title = null) { Questions++; return true; }
+			public bool Answer = true;
+			public bool Question(string message, string title = null) { Questions++; return Answer; }
 			public void ShowMessage(ImportanceLevel level, string message, string title = null) { }
 		}
 
@@ -143,13 +144,19 @@ namespace Insider.Tests.Program
 		});
 
 		[Fact]
-		public void ClosingAsksEachPageAndClosesTheWindow() => Run((container, window, manager) => {
+		public void ClosingAsksEachPageAndClosesTheWindowUnlessOneRefuses() => Run((container, window, manager) => {
 			Click(window, "clientsMenuItem");
 			manager.OpenViewModel<ClientViewModel, IEntityUoWBuilder>(null, EntityUoWBuilder.ForCreate()).ViewModel.Entity.Name = "Закрытие " + Guid.NewGuid();
 			bool closed = false;
 			window.Closed += (s, e) => closed = true;
+			// "Нет" to losing the changes keeps the window and that page open.
+			answers.Answer = false;
 			window.Close();
-			Assert.Equal(1, answers.Questions);
+			Assert.False(closed);
+			Assert.IsType<ClientViewModel>(Assert.Single(manager.Pages).ViewModel);
+			answers.Answer = true;
+			window.Close();
+			Assert.Equal(2, answers.Questions);
 			Assert.Empty(manager.Pages);
 			Assert.True(closed);
 		});
