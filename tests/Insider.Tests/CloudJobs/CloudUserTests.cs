@@ -59,6 +59,15 @@ namespace Insider.Tests.CloudJobs
 			vm.DeleteAccess(access);
 			Assert.True(vm.Save());
 			Assert.Equal(0, connection.ExecuteScalar<int>("SELECT COUNT(*) FROM base_access WHERE user_id = @Id", new { vm.Entity.Id }));
+
+			// An access added and deleted again before saving is not stored.
+			vm.AddAccess();
+			databases = Assert.IsType<DatabaseJournalViewModel>(pages.Last);
+			databases.RowActivated(Assert.Single(await Pages.Load(databases)));
+			vm.DeleteAccess(Assert.Single(vm.Entity.Accesses));
+			Assert.Empty(vm.Entity.Accesses);
+			Assert.True(vm.Save());
+			Assert.Equal(0, connection.ExecuteScalar<int>("SELECT COUNT(*) FROM base_access WHERE user_id = @Id", new { vm.Entity.Id }));
 		}
 
 		[Fact]

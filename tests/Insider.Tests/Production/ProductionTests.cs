@@ -8,6 +8,7 @@ using BRAVEBEX.Inside.Domain.Production;
 using Dapper;
 using Insider.Journal.ViewModels.Bug;
 using Insider.Journal.ViewModels.Production;
+using Insider.Repository.Production;
 using Insider.ViewModels.Bug;
 using Insider.ViewModels.Production;
 using MySqlConnector;
@@ -59,11 +60,15 @@ namespace Insider.Tests.Production
 			dialog.Entity.Name = "Продукт " + tag;
 			dialog.AddEditionCommand.Execute(null);
 			dialog.AddEditionCommand.Execute(null);
+			dialog.AddEditionCommand.Execute(null);
 			dialog.SelectedEdition = dialog.Entity.Editions[0];
 			dialog.DeleteEditionCommand.Execute(null);
 			Assert.True(dialog.Save());
 			using var connection = new MySqlConnection(TestSettings.ConnectionString);
-			Assert.Equal(2, connection.QuerySingle<int>("SELECT code_number FROM product_editions WHERE product_id = @Id", new { dialog.Entity.Id }));
+			Assert.Equal(new[] { 2, 3 }, connection.Query<int>("SELECT code_number FROM product_editions WHERE product_id = @Id ORDER BY code_number", new { dialog.Entity.Id }));
+			// The serial numbers' list of products with their editions holds it once.
+			using(var uow = container.Resolve<IUnitOfWorkFactory>().Create())
+				Assert.Equal(2, Assert.Single(container.Resolve<ProductRepository>().GetProducts(uow), p => p.Id == dialog.Entity.Id).Editions.Count);
 
 			var clipboard = new Clipboard();
 			var tokens = container.Resolve<ProductEmailTokensViewModel>(new TypedParameter(typeof(Product), dialog.Entity), new TypedParameter(typeof(IClipboardService), clipboard));
@@ -139,8 +144,14 @@ namespace Insider.Tests.Production
 				return report;
 			}
 			var product = SaveProduct(container, tag, Report(BugStatus.New, "1.0", "a" + tag + "@r.test"), Report(BugStatus.InWork, "1.1", "b" + tag + "@r.test"));
+			using(var uow = container.Resolve<IUnitOfWorkFactory>().Create()) {
+				uow.Save(Report(BugStatus.New, "1.0-beta", null));
+				uow.Commit();
+			}
 			var clipboard = new Clipboard();
 			using var journal = container.Resolve<BugReportJournalViewModel>(new TypedParameter(typeof(IClipboardService), clipboard));
+			// With no product chosen, the versions of reports without one are offered.
+			Assert.Contains("1.0-beta", journal.Filter.Versions);
 			journal.Filter.Product = product;
 			_ = journal.Items;
 			await journal.LoadingTask;

@@ -13,8 +13,10 @@ namespace Insider.Repository.Production
 
 		public IList<Product> GetProducts(IUnitOfWork uow)
 		{
-			// Editions are fetched in the same query rather than loaded lazily on first access.
-			return uow.Session.QueryOver<Product> ().Fetch(p => p.Editions).Eager.List();
+			// Editions are fetched in the same query rather than loaded lazily on first access;
+			// the join's repeated rows are folded back to one per product.
+			return uow.Session.QueryOver<Product> ().Fetch(p => p.Editions).Eager
+				.TransformUsing(NHibernate.Transform.Transformers.DistinctRootEntity).List();
 		}
 	}
 }

@@ -133,10 +133,8 @@ namespace Insider.ViewModels.Cloud
 
 		public void DeleteAccess(BaseAccess access)
 		{
-			// Only accesses with a positive Id, that is already stored, are removed here.
-			if (access.Id > 0) {
-				Entity.Accesses.Remove(access);
-			}
+			// Stored accesses are deleted with the user's save; new ones are just not stored.
+			Entity.Accesses.Remove(access);
 		}
 
 		public override bool Save()
@@ -144,10 +142,12 @@ namespace Insider.ViewModels.Cloud
 			// One step for the save plus one per access: with 3 accesses the bar has 4 steps.
 			progressCreator.Start(Entity.Accesses.Count + 1, text: "Сохранение");
 			var result = base.Save();
-			foreach (var access in Entity.Accesses) {
-				progressCreator.Add(text: $"Синхронизация прав в базе {access.Database.RealName}");
-				TrySyncAdmins(access);
-			}
+			// A refused save changes no database either.
+			if (result)
+				foreach (var access in Entity.Accesses) {
+					progressCreator.Add(text: $"Синхронизация прав в базе {access.Database.RealName}");
+					TrySyncAdmins(access);
+				}
 			progressCreator.Close();
 
 			return result;

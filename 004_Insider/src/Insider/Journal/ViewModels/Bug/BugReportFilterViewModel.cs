@@ -76,13 +76,14 @@ namespace Insider.Journal.ViewModels.Bug
 				var newVersions = bugReportRepository.GetProductVersions (UoW, Product, Status);
 				var filteredVersions = newVersions.Where (x => {
 					// Versions matching the product's unsupported pattern are dropped unless
-					// ShowNotSupport is on or the product has no pattern.
-					if (ShowNotSupport || String.IsNullOrEmpty (Product.NotSupportVersionRegexp))
+					// ShowNotSupport is on or no product with a pattern is chosen.
+					if (ShowNotSupport || String.IsNullOrEmpty (Product?.NotSupportVersionRegexp))
 						return true;
 					return !Regex.IsMatch (x, Product.NotSupportVersionRegexp);
 				});
+				// A version that is not a dotted number (e.g. "2.0-beta") sorts first.
 				return filteredVersions
-					.OrderBy (x => new Version (x))
+					.OrderBy (x => System.Version.TryParse (x, out var parsed) ? parsed : null)
 					.ToList ();
 			}
 		}

@@ -36,12 +36,12 @@ namespace ClientManager.Journal.Filter.ViewModels.Bug
 		public Product[] Products { get; private set; }
 
 		/// <summary>
-		/// Recomputed on every read; Product must be non-null here because its regexp is read, so
-		/// bind it only while SensitiveVersion is true.
+		/// Recomputed on every read; without a product no version is filtered out, and a version
+		/// that is not a dotted number sorts first.
 		/// </summary>
 		public System.Collections.Generic.IList<string> Versions => bugReportRepository.GetProductVersions(UoW, Product, Status)
-			.Where(x => ShowNotSupport || String.IsNullOrEmpty(Product.NotSupportVersionRegexp) || !Regex.IsMatch(x, Product.NotSupportVersionRegexp))
-			.OrderBy(x => new Version(x))
+			.Where(x => ShowNotSupport || String.IsNullOrEmpty(Product?.NotSupportVersionRegexp) || !Regex.IsMatch(x, Product.NotSupportVersionRegexp))
+			.OrderBy(x => System.Version.TryParse(x, out var parsed) ? parsed : null)
 			.ToList();
 
 		private bool showNotSupport;

@@ -37,10 +37,10 @@ namespace ClientManager.Journal.Filter.ViewModels.Usage
 				// Only a real change reloads versions and clears the range, so reassigning the
 				// same product keeps the chosen bounds.
 				if(SetField(ref product, value)) {
-					// Sorting uses new Version, which throws on any name that is not a dotted
-					// numeric version, so one malformed stored version breaks the whole list.
+					// Sorted by parsed Version; a name that is not a dotted numeric version
+					// sorts first.
 					Versions = telemetryRepository.GetProductVerions(UoW, Product)
-						.OrderBy(x => new Version(x))
+						.OrderBy(x => Version.TryParse(x, out var parsed) ? parsed : null)
 						.ToList();
 					OnPropertyChanged(nameof(SensitiveVersion));
 					OnPropertyChanged(nameof(Versions));
