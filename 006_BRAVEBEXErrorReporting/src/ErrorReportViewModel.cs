@@ -129,6 +129,7 @@ namespace BRAVEBEX.ErrorReporting
 				return false;
 
 			reportSent = true;
+			Changed (nameof (ReportSent));
 			return true;
 		}
 
