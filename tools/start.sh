@@ -10,7 +10,7 @@ bash tools/db.sh
 command -v xdg-open >/dev/null || DEBIAN_FRONTEND=noninteractive apt-get install -y -qq xdg-utils >/dev/null
 if ! mariadb -uroot -e "USE insider" 2>/dev/null; then
 	mariadb -uroot -e "CREATE DATABASE insider CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci"
-	mariadb -uroot insider < 004_Insider/src/Schema/insider.sql
+	mariadb -uroot insider < Insider.Core/src/Schema/insider.sql
 	mariadb -uroot -e "CREATE DATABASE IF NOT EXISTS insider_client CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci"
 	mariadb -uroot insider_client < stubs/CloudServer/client_database.sql
 	mariadb -uroot insider <<'SQL'
@@ -23,5 +23,5 @@ fi
 data=${INSIDER_CLOUD_DATA:-${XDG_DATA_HOME:-$HOME/.local/share}/insider-cloud}
 if ! (exec 3<>/dev/tcp/127.0.0.1/5180) 2>/dev/null; then bash tools/cloud.sh "$data" 5180 5181; fi
 export INSIDER_CLOUD_URL=http://127.0.0.1:5180
-dotnet build 003_Insider/Insider.csproj -nologo -v q >/dev/null
-exec dotnet 003_Insider/bin/Debug/net10.0/Insider.dll "$@"
+dotnet build Insider/Insider.csproj -nologo -v q >/dev/null
+exec dotnet Insider/bin/Debug/net10.0/Insider.dll "$@"

@@ -6,7 +6,7 @@ bash tools/db.sh
 # A fresh test database with Insider's schema, and a hosted "client database" for the tests that
 # reach one through a server's service login.
 mariadb -uroot -e "DROP DATABASE IF EXISTS insider_test; CREATE DATABASE insider_test CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;"
-mariadb -uroot insider_test < 004_Insider/src/Schema/insider.sql
+mariadb -uroot insider_test < Insider.Core/src/Schema/insider.sql
 mariadb -uroot -e "DROP DATABASE IF EXISTS insider_client_test; CREATE DATABASE insider_client_test CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;"
 mariadb -uroot insider_client_test < stubs/CloudServer/client_database.sql
 dotnet build Insider.sln -nologo -v q
