@@ -24,27 +24,27 @@ namespace BRAVEBEX.Cloud
             var salt = new string(Enumerable.Repeat(chars, 16)
                 .Select(s => s[NextIndex(s.Length)]).ToArray());
 
-            byte[] hash = Encoding.UTF8.GetBytes(input + salt);
+            byte[] saltedInput = Encoding.UTF8.GetBytes(input + salt);
             byte[] hashBytes;
             lock (algorithm)
-                hashBytes = algorithm.ComputeHash(hash);
+                hashBytes = algorithm.ComputeHash(saltedInput);
             var hashValue = BitConverter.ToString(hashBytes).Replace("-", "");
 
             return hashValue + ":" + salt;
         }
 
-        public static bool VerifyHash(string pass, string saltedHash)
+        public static bool VerifyHash(string password, string saltedHash)
         {
-            var temp = saltedHash.Split(':');
+            var parts = saltedHash.Split(':');
 
-            byte[] hash = Encoding.UTF8.GetBytes(pass + temp[1]);
+            byte[] saltedInput = Encoding.UTF8.GetBytes(password + parts[1]);
             byte[] hashBytes;
             lock (algorithm)
-                hashBytes = algorithm.ComputeHash(hash);
+                hashBytes = algorithm.ComputeHash(saltedInput);
 
-            var hashValue = temp[0];
+            var storedHash = parts[0];
 
-            return hashValue == BitConverter.ToString(hashBytes).Replace("-", "");
+            return storedHash == BitConverter.ToString(hashBytes).Replace("-", "");
         }
 
         public static string GenerateLogin(string login)
