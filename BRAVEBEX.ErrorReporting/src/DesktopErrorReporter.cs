@@ -31,7 +31,7 @@ namespace BRAVEBEX.ErrorReporting
 		/// Sends a single exception with no user description. A new service is opened and disposed
 		/// for each call, and the call returns the service's result.
 		/// </summary>
-		public bool SendReport (Exception exception, ReportType errorType = ReportType.Error) {
+		public bool SendReport (Exception exception, ReportType reportType = ReportType.Error) {
 			using (ErrorReportingService service = new ErrorReportingService ()) {
 				return service.SubmitErrorReport (new SubmitErrorRequest {
 					App = new AppInfo {
@@ -51,7 +51,7 @@ namespace BRAVEBEX.ErrorReporting
 						Log = logService?.GetLog (settings?.LogRowCount),
 						Message = exception.Message
 					},
-					ReportType = errorType
+					ReportType = reportType
 				});
 			}
 		}

@@ -72,13 +72,13 @@ namespace BRAVEBEX.ErrorReporting
 
 		public string ValidationMessage {
 			get {
-				bool descriptionMessage = settings.RequestDescription && string.IsNullOrWhiteSpace (Description);
-				bool emailMessage = settings.RequestEmail && !IsEmailValid;
-				if (descriptionMessage && emailMessage)
+				bool descriptionMissing = settings.RequestDescription && string.IsNullOrWhiteSpace (Description);
+				bool emailInvalid = settings.RequestEmail && !IsEmailValid;
+				if (descriptionMissing && emailInvalid)
 					return "Заполните описание и укажите корректный email.";
-				if (descriptionMessage)
+				if (descriptionMissing)
 					return "Заполните описание ошибки.";
-				if (emailMessage)
+				if (emailInvalid)
 					return "Укажите корректный email для связи.";
 				return String.Empty;
 			}

@@ -4,7 +4,7 @@ namespace BRAVEBEX.ErrorReporting
 {
 	public interface IErrorReporter
 	{
-		bool SendReport(Exception exception, ReportType errorType = ReportType.Error);
+		bool SendReport(Exception exception, ReportType reportType = ReportType.Error);
 	}
 
 	public class ErrorReportingSettings : IErrorReportingSettings

@@ -20,7 +20,7 @@ namespace BRAVEBEX.ErrorReporting.Handlers
 			return null;
 		}
 
-		public static bool MySql(Exception exception, params int[] numbers) => Find<MySqlException>(exception, e => numbers.Contains(e.Number)) != null;
+		public static bool MySql(Exception exception, params MySqlErrorCode[] codes) => Find<MySqlException>(exception, e => codes.Contains(e.ErrorCode)) != null;
 	}
 
 	/// <summary>Only logs the number of a MySQL error; the next handlers still look at it.</summary>
@@ -53,25 +53,25 @@ namespace BRAVEBEX.ErrorReporting.Handlers
 
 	public class MySqlExceptionAccessDenied : IErrorHandler
 	{
-		public string Handle(Exception exception) => Inner.MySql(exception, 1044, 1045, 1142)
+		public string Handle(Exception exception) => Inner.MySql(exception, MySqlErrorCode.DatabaseAccessDenied, MySqlErrorCode.AccessDenied, MySqlErrorCode.TableAccessDenied)
 			? "Доступ запрещён: у вашей учётной записи нет прав на это действие в базе данных. Обратитесь к администратору." : null;
 	}
 
 	public class MySqlExceptionNoSpace : IErrorHandler
 	{
-		public string Handle(Exception exception) => Inner.Find<MySqlException>(exception, e => e.Number == 1021 || e.Message.Contains("No space left")) != null
+		public string Handle(Exception exception) => Inner.Find<MySqlException>(exception, e => e.ErrorCode == MySqlErrorCode.DiskFull || e.Message.Contains("No space left")) != null
 			? "На сервере базы данных закончилось место на диске. Обратитесь к администратору." : null;
 	}
 
 	public class MySqlException1055OnlyFullGroupBy : IErrorHandler
 	{
-		public string Handle(Exception exception) => Inner.MySql(exception, 1055)
+		public string Handle(Exception exception) => Inner.MySql(exception, MySqlErrorCode.WrongFieldWithGroup)
 			? "Сервер базы данных работает в режиме ONLY_FULL_GROUP_BY, с которым программа не работает. Обратитесь к администратору: этот режим нужно убрать из sql_mode сервера." : null;
 	}
 
 	public class MySqlException1366IncorrectStringValue : IErrorHandler
 	{
-		public string Handle(Exception exception) => Inner.MySql(exception, 1366)
+		public string Handle(Exception exception) => Inner.MySql(exception, MySqlErrorCode.TruncatedWrongValueForField)
 			? "В тексте есть символы, которые база данных не может сохранить (например, эмодзи). Уберите их и повторите сохранение." : null;
 	}
 

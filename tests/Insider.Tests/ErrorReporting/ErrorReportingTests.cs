@@ -36,7 +36,7 @@ namespace Insider.Tests.ErrorReporting
 		class Reporter : IErrorReporter
 		{
 			public List<Exception> Sent = new List<Exception>();
-			public bool SendReport(Exception exception, ReportType errorType = ReportType.Error) { Sent.Add(exception); return true; }
+			public bool SendReport(Exception exception, ReportType reportType = ReportType.Error) { Sent.Add(exception); return true; }
 		}
 
 		static JsonElement SentReport(string marker) {
