@@ -47,12 +47,12 @@ namespace BRAVEBEX.Launcher
 
 		public void Reload()
 		{
-			var file = File.Exists(fileName) ? JsonSerializer.Deserialize<LauncherSettings>(File.ReadAllText(fileName), json) : new LauncherSettings();
-			Connections = file.Connections;
-			Channel = file.Channel;
-			SkippedVersion = file.SkippedVersion;
-			UpdatesDisabled = file.UpdatesDisabled;
-			CanDisableUpdates = file.CanDisableUpdates;
+			var saved = File.Exists(fileName) ? JsonSerializer.Deserialize<LauncherSettings>(File.ReadAllText(fileName), json) : new LauncherSettings();
+			Connections = saved.Connections;
+			Channel = saved.Channel;
+			SkippedVersion = saved.SkippedVersion;
+			UpdatesDisabled = saved.UpdatesDisabled;
+			CanDisableUpdates = saved.CanDisableUpdates;
 		}
 
 		public void Save()
