@@ -4,7 +4,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Platform.Storage;
-using global::Insider.Tools.Logo;
+using Insider.Tools.Logo;
 namespace Insider
 {
 	public class AvaloniaLogoFilePicker : ILogoFilePicker
@@ -15,23 +15,21 @@ namespace Insider
 			if ((Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow is not { } window) {
 				return null;
 			}
-			IStorageProvider storageProvider = window.StorageProvider;
-			IReadOnlyList<IStorageFile> readOnlyList = await storageProvider.OpenFilePickerAsync(new FilePickerOpenOptions {
+			IReadOnlyList<IStorageFile> files = await window.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions {
 				Title = title,
 				AllowMultiple = false,
-				FileTypeFilter = new FilePickerFileType[1] {
+				FileTypeFilter = new[] {
 					new FilePickerFileType("Изображения") {
-						Patterns = new string[4] { "*.png", "*.jpg", "*.jpeg", "*.webp" }
+						Patterns = new[] { "*.png", "*.jpg", "*.jpeg", "*.webp" }
 					}
 				}
 			});
 			// A cancelled picker yields an empty list; this returns null too.
-			if (readOnlyList.Count <= 0) {
+			if (files.Count <= 0) {
 				return null;
 			}
 			// TryGetLocalPath can give null for files that are not on the local file system.
-			string result = readOnlyList[0].TryGetLocalPath();
-			return result;
+			return files[0].TryGetLocalPath();
 		}
 	}
 }

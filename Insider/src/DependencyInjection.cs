@@ -1,4 +1,3 @@
-using System.Reflection;
 using Autofac;
 using QS.Journal;
 using QS.Journal.Actions;
@@ -18,8 +17,7 @@ namespace Insider
 		/// and button-action views are mapped explicitly to their view models.
 		/// </summary>
 		public static ContainerBuilder AddInsiderNavigation(this ContainerBuilder builder) {
-			QS.Project.DependencyInjection.AddAvaloniaNavigation(builder, new Assembly[] { typeof(NewVersionView).Assembly, typeof(ClientJournalGridView
-				).Assembly });
+			builder.AddAvaloniaNavigation(typeof(NewVersionView).Assembly, typeof(ClientJournalGridView).Assembly);
 			// Registered as a single instance so every resolve shares one resolver with the same
 			// registrations.
 			builder.Register<IAvaloniaViewResolver>(ctx => new AvaloniaRegisteredViewResolver(ctx.Resolve<AvaloniaViewFactory>(), ctx.Resolve<AvaloniaViewResolver>()).RegisterView<IJournalViewModel, JournalView>().RegisterView<SearchViewModel, SearchView>().RegisterView<IButtonJournalActionsViewModel, ButtonJournalActionsView>()).SingleInstance();

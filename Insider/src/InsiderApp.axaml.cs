@@ -37,7 +37,7 @@ namespace Insider
 		private ILifetimeScope mainContainer;
 
 		public InsiderApp()
-			: this((CrashReporting)null, (string)null, (string)null, (string)null, (string)null) {
+			: this(null, null, null, null, null) {
 		}
 
 		/// <summary>
@@ -63,24 +63,24 @@ namespace Insider
 				return;
 			}
 			logger.Info(">>> OnFrameworkInitializationCompleted начало");
-			DispatcherExceptionHandler.Install((IErrorHandlingService)null);
-			RxAppExceptionHandler.Install((IErrorHandlingService)null);
+			DispatcherExceptionHandler.Install(null);
+			RxAppExceptionHandler.Install(null);
 			try {
 				if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop) {
 					logger.Info($">>> Desktop lifetime получен. ShutdownMode: {desktop.ShutdownMode}");
-					desktop.ShutdownRequested += delegate(object s, ShutdownRequestedEventArgs e) {
+					desktop.ShutdownRequested += (s, e) => {
 						logger.Info(">>> ShutdownRequested! Reason: " + e);
 					};
 					// The main scope is disposed on exit and set to null so a second exit event
 					// cannot dispose it twice.
-					desktop.Exit += delegate(object s, ControlledApplicationLifetimeExitEventArgs e) {
+					desktop.Exit += (s, e) => {
 						logger.Info($">>> Exit! ApplicationExitCode: {e.ApplicationExitCode}");
 						mainContainer?.Dispose();
 						mainContainer = null;
 					};
-					bool flag = string.IsNullOrEmpty(connectionString);
-					logger.Info($">>> needLauncher: {flag}");
-					if (flag) {
+					bool needLauncher = string.IsNullOrEmpty(connectionString);
+					logger.Info($">>> needLauncher: {needLauncher}");
+					if (needLauncher) {
 						logger.Info(">>> Нужен лаунчер. Показываем окно лаунчера.");
 						// While the launcher is up, closing it must not end the process by itself,
 						// because the main window takes over from it. Shutdown then has to be
@@ -91,7 +91,7 @@ namespace Insider
 						BRAVEBEX.Launcher.Views.MainWindow launcherWindow = Program.startupServiceProvider.GetRequiredService<BRAVEBEX.Launcher.Views.MainWindow>();
 						logger.Info(">>> Лаунчер получен из DI");
 						desktop.MainWindow = launcherWindow;
-						launcherWindow.Closed += delegate {
+						launcherWindow.Closed += (s, e) => {
 							logger.Info(">>> Лаунчер закрылся!");
 							// Closed without a login (or the main window failed): nothing else is
 							// shown, so the program ends.
@@ -102,7 +102,7 @@ namespace Insider
 						logger.Info($">>> Лаунчер показан. IsVisible: {launcherWindow.IsVisible}");
 						// The wait happens off the UI thread; blocking the dispatcher here would
 						// freeze the launcher and its login callback would never complete.
-						Task.Run(delegate {
+						Task.Run(() => {
 							logger.Info(">>> Фоновый поток запущен, ждём логина...");
 							string resultConnectionString = null;
 							string resultLogin = null;
@@ -113,7 +113,7 @@ namespace Insider
 							Action<QS.DbManagement.Responces.LoginToDatabaseResponse> originalCallback = inProcessRunner.OnLogin;
 							// Wraps the existing callback so it still runs first, then captures
 							// the login data and releases the waiting thread.
-							inProcessRunner.OnLogin = delegate(QS.DbManagement.Responces.LoginToDatabaseResponse response) {
+							inProcessRunner.OnLogin = response => {
 								logger.Info(">>> OnLogin callback вызван!");
 								originalCallback?.Invoke(response);
 								resultConnectionString = response.ConnectionString;
@@ -131,15 +131,15 @@ namespace Insider
 							loginReceived.Wait();
 							logger.Info(">>> Событие логина получено! Переключаемся на UI поток.");
 							// Windows must be created and shown on the UI thread.
-							Dispatcher.UIThread.Post(delegate {
+							Dispatcher.UIThread.Post(() => {
 								logger.Info(">>> В UI потоке. Создаём главное окно...");
 								MainWindow mainWindow = CreateMainWindow(resultConnectionString, resultLogin, resultSessionId, resultBaseTitle);
 								if (mainWindow != null) {
 									logger.Info(">>> Главное окно создано успешно");
-									mainWindow.Closed += delegate {
+									mainWindow.Closed += (s, e) => {
 										logger.Info(">>> Главное окно закрылось!");
 									};
-									mainWindow.Opened += delegate {
+									mainWindow.Opened += (s, e) => {
 										logger.Info(">>> Главное окно открылось!");
 									};
 									logger.Info(">>> Устанавливаем главное окно как MainWindow...");
@@ -167,7 +167,7 @@ namespace Insider
 						MainWindow window = CreateMainWindow(connectionString, login, sessionId, baseTitle);
 						if (window != null) {
 							logger.Info(">>> Главное окно создано");
-							window.Closed += delegate {
+							window.Closed += (s, e) => {
 								logger.Info(">>> Главное окно закрылось!");
 							};
 							desktop.MainWindow = window;
@@ -187,8 +187,8 @@ namespace Insider
 				try {
 					new AvaloniaInteractiveMessage().ShowMessage(ImportanceLevel.Error, ex.Message, "Ошибка запуска приложения");
 				}
-				catch (Exception value) {
-					logger.Error(value, "Не удалось показать сообщение об ошибке запуска.");
+				catch (Exception messageException) {
+					logger.Error(messageException, "Не удалось показать сообщение об ошибке запуска.");
 				}
 				if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime classicLifetime) {
 					classicLifetime.Shutdown(1);

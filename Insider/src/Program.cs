@@ -98,9 +98,9 @@ namespace Insider
 
 			// The provider is disposed only after the Avalonia lifetime returns, so its services
 			// live for the whole UI run.
-			using(var providerChild = new AutofacServiceProvider(containerBuilder.Build())) {
+			using(var startupProvider = new AutofacServiceProvider(containerBuilder.Build())) {
 				// After the using block this static field still refers to the disposed provider.
-				startupServiceProvider = providerChild;
+				startupServiceProvider = startupProvider;
 
 				logger.Info("Startup контейнер создан");
 
@@ -152,7 +152,7 @@ namespace Insider
 		/// <summary>
 		/// Every argument may be null, as the parameterless designer overload shows.
 		/// </summary>
-		public static AppBuilder BuildAvaloniaApp(BRAVEBEX.ErrorReporting.CrashReporting crashReporting, string connectionString, string login, string sessionId, string baseTitle)
+		public static AppBuilder BuildAvaloniaApp(CrashReporting crashReporting, string connectionString, string login, string sessionId, string baseTitle)
 		{
 			logger.Info($"BuildAvaloniaApp вызван: connectionString={connectionString != null}, login={login}, sessionId={sessionId != null}, baseTitle={baseTitle}");
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using AvaloniaEdit.Search;
@@ -51,9 +53,9 @@ namespace Insider.Views.Bug
 			}
 		}
 
-		private static void SetText(AvaloniaEdit.TextEditor editor, BugTextColorizer colorizer, System.Collections.Generic.IReadOnlyList<BugTextSegment> segments)
+		private static void SetText(AvaloniaEdit.TextEditor editor, BugTextColorizer colorizer, IReadOnlyList<BugTextSegment> segments)
 		{
-			logger.Debug("Текст {0}: фрагментов {1}, символов {2}.", editor.Name, segments.Count, System.Linq.Enumerable.Sum(segments, x => x.Text.Length));
+			logger.Debug("Текст {0}: фрагментов {1}, символов {2}.", editor.Name, segments.Count, segments.Sum(x => x.Text.Length));
 			// The colorizer returns the text that its segments describe, so the editor text and
 			// the colors always come from one call and stay aligned.
 			editor.Text = colorizer.SetSegments(segments);

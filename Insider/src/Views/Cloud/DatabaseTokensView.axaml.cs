@@ -27,11 +27,11 @@ namespace Insider.Views.Cloud
 		/// </summary>
 		private async void OnCopyClicked(object sender, RoutedEventArgs e)
 		{
-			string viewModel = (DataContext as DatabaseTokensViewModel)?.SelectedToken?.Token;
+			string token = (DataContext as DatabaseTokensViewModel)?.SelectedToken?.Token;
 			var clipboard = TopLevel.GetTopLevel(this)?.Clipboard;
-			if (viewModel != null && clipboard != null)
+			if (token != null && clipboard != null)
 			{
-				await clipboard.SetTextAsync(viewModel);
+				await clipboard.SetTextAsync(token);
 			}
 		}
 	}

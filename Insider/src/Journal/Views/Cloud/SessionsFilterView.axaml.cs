@@ -21,10 +21,5 @@ namespace Insider.Journal.Views.Cloud
         {
             DataContext = viewModel;
         }
-
-        private void InitializeComponent()
-        {
-            Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
     }
 }
