@@ -58,7 +58,7 @@ namespace Insider
 			// Removing a client only detaches its cloud users. Deleting its accounts still removes
 			// the users tied to those accounts.
 			config.AddHibernateDeleteInfo<Client>()
-				.AddClearDependence<CloudUser>(x => x.Сlient)
+				.AddClearDependence<CloudUser>(x => x.Client)
 				.AddDeleteDependence<Account>(x => x.Client)
 				.AddDeleteDependence<SerialNumber>(x => x.Client)
 				;

@@ -79,7 +79,7 @@ namespace Insider
 				;
 		}
 
-		public static ContainerBuilder AutofacStartupConfig(this Autofac.ContainerBuilder containerBuilder)
+		public static ContainerBuilder AutofacStartupConfig(this ContainerBuilder containerBuilder)
 		{
 			containerBuilder.RegisterType<ApplicationVersionInfo>().As<IApplicationInfo>();
 			containerBuilder.RegisterType<ErrorHandlingService>().As<IErrorHandlingService>().SingleInstance();
@@ -130,7 +130,7 @@ namespace Insider
 			}).AsSelf().SingleInstance();
 
 			// A new formatter per resolve, limited to Russian numbers.
-			builder.Register(c => new PhoneFormatter(QS.Utilities.Numeric.PhoneFormat.RussiaOnly)).AsSelf();
+			builder.Register(c => new PhoneFormatter(PhoneFormat.RussiaOnly)).AsSelf();
 
 			builder.RegisterType<LogoStorage>().AsSelf();
 

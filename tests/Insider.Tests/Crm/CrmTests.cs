@@ -36,7 +36,7 @@ namespace Insider.Tests.Crm
 				var client = uow.GetById<Client>(dialog.Entity.Id);
 				uow.Save(new Account { Login = tag, Client = client });
 				uow.Save(new SerialNumber { Number = tag, Client = client });
-				uow.Save(new CloudUser { Login = tag, Сlient = client });
+				uow.Save(new CloudUser { Login = tag, Client = client });
 				uow.Commit();
 			}
 

@@ -13,7 +13,7 @@ namespace Insider.Repository.Usage
 			// returns them.
 			return uow.Session.QueryOver<Telemetry> ().Select (Projections.Distinct(Projections.Property<Telemetry>(b => b.Product))).List<string> ();
 		}
-		public IList<string> GetProductVerions(IUnitOfWork uow, string product)
+		public IList<string> GetProductVersions(IUnitOfWork uow, string product)
 		{
 			// Distinct versions reported for exactly this product name; no sort is applied.
 			return uow.Session.QueryOver<Telemetry> ()

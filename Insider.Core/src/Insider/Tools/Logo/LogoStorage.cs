@@ -38,7 +38,7 @@ namespace Insider.Tools.Logo
 		/// <summary>
 		/// Загружает логотип в хранилище и возвращает его строковый идентификатор (ключ объекта).
 		/// </summary>
-		public async Task<string> UploadAsync(Stream content, string contentType, CancellationToken cancellationToken = default(CancellationToken))
+		public async Task<string> UploadAsync(Stream content, string contentType, CancellationToken cancellationToken = default)
 		{
 			// Format "N" gives 32 hex digits with no hyphens. Each upload gets a fresh key, so an
 			// existing logo is never overwritten and the caller must keep the returned id.
@@ -59,7 +59,7 @@ namespace Insider.Tools.Logo
 		/// Загружает логотип из хранилища.
 		/// </summary>
 		/// <returns>Содержимое файла или <c>null</c>, если идентификатор пуст или объект не найден.</returns>
-		public async Task<byte[]> DownloadAsync(string logoId, CancellationToken cancellationToken = default(CancellationToken))
+		public async Task<byte[]> DownloadAsync(string logoId, CancellationToken cancellationToken = default)
 		{
 			// A null or empty id returns before any parameters are read or storage is contacted.
 			if(string.IsNullOrEmpty(logoId))
@@ -83,7 +83,7 @@ namespace Insider.Tools.Logo
 		/// <summary>
 		/// Удаляет логотип из хранилища. Отсутствие объекта не считается ошибкой.
 		/// </summary>
-		public async Task DeleteAsync(string logoId, CancellationToken cancellationToken = default(CancellationToken))
+		public async Task DeleteAsync(string logoId, CancellationToken cancellationToken = default)
 		{
 			if(string.IsNullOrEmpty(logoId))
 				return;

@@ -114,8 +114,8 @@ namespace Insider.ViewModels.Bug
 		{
 			var result = new List<BugTextSegment>();
 
-			// Each '|' is replaced by a single-space segment, so the output is one character per
-			// separator shorter than nothing and never keeps the '|' itself.
+			// Each '|' is replaced by a single-space segment, so the output keeps the log's length
+			// and never keeps the '|' itself.
 			bool first = true;
 			bool nextBracketSender = false;
 			foreach(string node in log.Split('|'))

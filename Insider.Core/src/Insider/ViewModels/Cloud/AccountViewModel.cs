@@ -20,9 +20,6 @@ namespace Insider.ViewModels.Cloud {
 			// resolved from the Autofac scope.
 			var entryBuilder = new CommonEEVMBuilderFactory<Account>(this, Entity, UoW, navigation) { AutofacScope = autofacScope };
 			ClientEntryViewModel = entryBuilder.ForProperty(x => x.Client).MakeByType().Finish();
-
-			this.autofacScope = autofacScope;
-
 		}
 
 		#region Свойства View

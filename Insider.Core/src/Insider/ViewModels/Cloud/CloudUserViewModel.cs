@@ -41,7 +41,7 @@ namespace Insider.ViewModels.Cloud
             this.progressCreator = progressCreator ?? throw new ArgumentNullException(nameof(progressCreator));
 	        var builder = new CommonEEVMBuilderFactory<CloudUser>(this, Entity, UoW, navigation) { AutofacScope = autofacScope };
 			AccountEntryViewModel = builder.ForProperty(x => x.Account).MakeByType().Finish();
-			ClientEntryViewModel = builder.ForProperty(x => x.Сlient).MakeByType().Finish();
+			ClientEntryViewModel = builder.ForProperty(x => x.Client).MakeByType().Finish();
 	        this.interactiveService = interactiveService;
 	        this.navigationManager = navigationManager;
 

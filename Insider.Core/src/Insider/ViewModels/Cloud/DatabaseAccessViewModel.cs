@@ -43,9 +43,9 @@ namespace Insider.ViewModels.Cloud
             AddUserCommand = new DelegateCommand(AddUser);
 
 			// Enabled only while an access is selected. Setting SelectedAccess also announces
-			// SensetiveRemoveUser, which refreshes this.
-			RemoveUserCommand = new DelegateCommand(RemoveUser, () => SensetiveRemoveUser);
-			RemoveUserCommand.CanExecuteChangedWith(this, x => x.SensetiveRemoveUser);
+			// SensitiveRemoveUser, which refreshes this.
+			RemoveUserCommand = new DelegateCommand(RemoveUser, () => SensitiveRemoveUser);
+			RemoveUserCommand.CanExecuteChangedWith(this, x => x.SensitiveRemoveUser);
 		}
 
 		#endregion
@@ -74,12 +74,12 @@ namespace Insider.ViewModels.Cloud
         /// <summary>
         /// Признак чувствительности кнопки отвязки пользователя
         /// </summary>
-        public bool SensetiveRemoveUser => (SelectedAccess != null);
+        public bool SensitiveRemoveUser => (SelectedAccess != null);
 
         /// <summary>
         /// Выбранный элемент в списке доступов
         /// </summary>
-        [PropertyChangedAlso(nameof(SensetiveRemoveUser))]
+        [PropertyChangedAlso(nameof(SensitiveRemoveUser))]
         public virtual BaseAccess SelectedAccess {
             get => selectedAccess;
             set => SetField(ref selectedAccess, value);

@@ -19,8 +19,8 @@ namespace Insider.ViewModels.Cloud
 		{
 			this.databaseViewModel = databaseViewModel ?? throw new ArgumentNullException(nameof(databaseViewModel));
 			CreateTokenCommand = new DelegateCommand(CreateToken);
-			DeleteTokenCommand = new DelegateCommand(DeleteToken, () => SensetiveRemoveToken);
-			DeleteTokenCommand.CanExecuteChangedWith(this, x => x.SensetiveRemoveToken);
+			DeleteTokenCommand = new DelegateCommand(DeleteToken, () => SensitiveRemoveToken);
+			DeleteTokenCommand.CanExecuteChangedWith(this, x => x.SensitiveRemoveToken);
 		}
 
 		public DelegateCommand CreateTokenCommand { get; }
@@ -28,9 +28,9 @@ namespace Insider.ViewModels.Cloud
 
 		public Database Entity => databaseViewModel.Entity;
 
-		public bool SensetiveRemoveToken => SelectedToken != null;
+		public bool SensitiveRemoveToken => SelectedToken != null;
 
-		[PropertyChangedAlso(nameof(SensetiveRemoveToken))]
+		[PropertyChangedAlso(nameof(SensitiveRemoveToken))]
 		public virtual ApiToken SelectedToken {
 			get => selectedToken;
 			set => SetField(ref selectedToken, value);

@@ -38,7 +38,7 @@ namespace Insider.ViewModels.Production {
 				AutofacScope = autofacScope
 			};
 
-			ProductVersionEntryViewModel = entryBuilder.ForProperty(x => x.Product).MakeByType().Finish();
+			ProductEntryViewModel = entryBuilder.ForProperty(x => x.Product).MakeByType().Finish();
 
 			versionText = Entity.TextVersion;
 			// The validity flag is computed from the stored text so it is correct before any edit,
@@ -112,9 +112,9 @@ namespace Insider.ViewModels.Production {
 			VersionText = Entity.TextVersion;
 		}
 
-		#region Cвойства View
+		#region Свойства View
 
-		public EntityEntryViewModel<Product> ProductVersionEntryViewModel { get; }
+		public EntityEntryViewModel<Product> ProductEntryViewModel { get; }
 
 		#endregion
 	}

@@ -4,7 +4,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace BRAVEBEX.Inside.Domain.Bug
 {
-	[AppellativeAttribute (Nominative = "отчет об ошибке", Gender = GrammaticalGender.Neuter, NominativePlural = "отчеты об ошибках")]
+	[Appellative (Nominative = "отчет об ошибке", Gender = GrammaticalGender.Neuter, NominativePlural = "отчеты об ошибках")]
 	public class BugReportMessage : PropertyChangedBase, IDomainObject
 	{
 		/// <summary>

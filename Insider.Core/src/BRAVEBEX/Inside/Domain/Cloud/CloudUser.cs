@@ -5,9 +5,6 @@ using System.ComponentModel.DataAnnotations;
 
 namespace BRAVEBEX.Inside.Domain.Cloud
 {
-	/// <summary>
-	/// Сlient starts with a Cyrillic С: its callers spell it so.
-	/// </summary>
 	[Appellative (Nominative = "пользователь облака", Gender = GrammaticalGender.Masculine, NominativePlural = "пользователи облака")]
 	public class CloudUser : PropertyChangedBase, IDomainObject
 	{
@@ -96,9 +93,9 @@ namespace BRAVEBEX.Inside.Domain.Cloud
 		Client client;
 
 		[Display (Name = "Клиент")]
-		public virtual Client Сlient {
+		public virtual Client Client {
 			get { return client; }
-			set { SetField (ref client, value, () => Сlient); }
+			set { SetField (ref client, value, () => Client); }
 		}
 
 		IObservableList<BaseAccess> accesses = new ObservableList<BaseAccess> ();

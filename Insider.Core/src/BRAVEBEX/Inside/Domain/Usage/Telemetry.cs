@@ -27,12 +27,12 @@ namespace BRAVEBEX.Inside.Domain.Usage
 			set { SetField (ref product, value, () => Product); }
 		}
 
-		string oS;
+		string os;
 
 		[Display (Name = "ОС")]
 		public virtual string OS {
-			get { return oS; }
-			set { SetField (ref oS, value, () => OS); }
+			get { return os; }
+			set { SetField (ref os, value, () => OS); }
 		}
 
 		string version;

@@ -22,7 +22,7 @@ namespace BRAVEBEX.Inside.HibernateMapping.Cloud
 			Map(x => x.MultiIp).Column("multi_ip");
 
 			References(x => x.Account).Column("account_id");
-			References(x => x.Сlient).Column("client_id");
+			References(x => x.Client).Column("client_id");
 
 			// Accesses write user_id through BaseAccess.User, as in DatabaseMap.
 			HasMany(x => x.Accesses).KeyColumn("user_id").Not.KeyNullable().Inverse().Cascade.AllDeleteOrphan().LazyLoad();

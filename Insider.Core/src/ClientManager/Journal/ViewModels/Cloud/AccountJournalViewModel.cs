@@ -21,7 +21,7 @@ namespace ClientManager.Journal.ViewModels.Cloud
         public AccountJournalViewModel(
             IUnitOfWorkFactory unitOfWorkFactory,
             IEntityChangeWatcher changeWatcher,
-            QS.Navigation.INavigationManager navigationManager,
+            INavigationManager navigationManager,
             IDeleteEntityService deleteEntityService = null,
             QS.Permissions.ICurrentPermissionService currentPermissionService = null
         ) : base(unitOfWorkFactory, navigationManager, changeWatcher, deleteEntityService, currentPermissionService)

@@ -66,7 +66,7 @@ namespace ClientManager.Journal.ViewModels.Cloud
 				query.Where(x => x.Account.Id == Filter.Account.Id);
 
 			query.Left.JoinAlias(x => x.Account, () => accountAlias)
-			.Left.JoinAlias(x => x.Сlient, () => clientAlias)
+			.Left.JoinAlias(x => x.Client, () => clientAlias)
 			.JoinEntityAlias(() => sessionAlias, () => sessionAlias.User.Id == userAlias.Id, NHibernate.SqlCommand.JoinType.LeftOuterJoin)
 			.SelectList(list => list
 				.SelectGroup(x => x.Id).WithAlias(() => resultAlias.Id)
@@ -122,9 +122,9 @@ namespace ClientManager.Journal.ViewModels.Cloud
 					// Red stays at FF while green drops from 100 to 0: 180 days gives #FF6400, 365
 					// days gives #FF0000.
 					double t = (days - 180) / 185.0;
-					int rg = 255;
-					int b = (int)(100 - t * 100);
-					return $"#{rg:X2}{b:X2}00";
+					int r = 255;
+					int g = (int)(100 - t * 100);
+					return $"#{r:X2}{g:X2}00";
 				}
 
 				return "#CC0000";

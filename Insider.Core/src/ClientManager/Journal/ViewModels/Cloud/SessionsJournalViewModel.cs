@@ -38,12 +38,12 @@ namespace ClientManager.Journal.ViewModels.Cloud
 		protected IQueryOver<CloudSession> ItemsQuery(IUnitOfWork uow)
 		{
 			SessionsJournalNode resultAlias = null;
-			CloudSession cloudSession = null;
+			CloudSession sessionAlias = null;
 			CloudUser userAlias = null;
 			Database databaseAlias = null;
 			Account accountAlias = null;
 
-			var query = uow.Session.QueryOver(() => cloudSession);
+			var query = uow.Session.QueryOver(() => sessionAlias);
 
 			// Each filter adds a condition only when set; with no account, database or ShowClosed
 			// cleared, every session is listed.
@@ -62,7 +62,7 @@ namespace ClientManager.Journal.ViewModels.Cloud
 
 			// userAlias is used here before the join that defines it is added below; the search
 			// relies on that join being present in the final query.
-			query.Where(GetSearchCriterion(() => userAlias.Name, () => cloudSession.SessionId));
+			query.Where(GetSearchCriterion(() => userAlias.Name, () => sessionAlias.SessionId));
 
 			// Left joins keep sessions whose user, database or account is missing; the matching
 			// node fields then come back null.

@@ -31,14 +31,12 @@ namespace ClientManager.Journal.ViewModels.Cloud
 			));
 
 			SqlServerJournalNode resultAlias = null;
-			var result = query.SelectList(list => list
+			return query.SelectList(list => list
 				.Select(x => x.Id).WithAlias(() => resultAlias.Id)
 				.Select(x => x.ServerAddress).WithAlias(() => resultAlias.Address)
 				.Select(x => x.Comment).WithAlias(() => resultAlias.Comment)
 			)
 				.TransformUsing(Transformers.AliasToBean<SqlServerJournalNode>());
-
-			return result;
 		}
 	}
 

@@ -38,13 +38,12 @@ namespace ClientManager.Journal.ViewModels.Production
 			ProductJournalNode resultAlias = null;
 			// The projection aliases must match ProductJournalNode property names, since
 			// AliasToBean fills the node by those names.
-			var query3 = query.SelectList(list => list
+			return query.SelectList(list => list
 				.Select(x => x.Id).WithAlias(() => resultAlias.Id)
 				.Select(x => x.Name).WithAlias(() => resultAlias.Name)
 				.Select(x => x.InternalName).WithAlias(() => resultAlias.InternalName)
 				.Select(x => x.TelegramForNotify).WithAlias(() => resultAlias.TelegramForNotify)
 			).TransformUsing(Transformers.AliasToBean<ProductJournalNode>());
-			return query3;
 		}
 	}
 	/// <summary>

@@ -91,21 +91,21 @@ namespace ClientManager.Journal.ViewModels.Production
 			// (null matching null, which plain equality in SQL would not do) and the same
 			// formatted version. They differ only in what they count: all requests, distinct
 			// client addresses and distinct serials.
-			QueryOver<BRAVEBEX.Inside.Domain.Production.UpdateRequest> RequestsCountSubquery = QueryOver.Of<BRAVEBEX.Inside.Domain.Production.UpdateRequest>()
+			QueryOver<UpdateRequest> RequestsCountSubquery = QueryOver.Of<UpdateRequest>()
 				.Where(x => x.Product == productVersionAlias.Product)
 				.Where(x => x.Modification == null && productVersionAlias.Modification == null || x.Modification == productVersionAlias.Modification)
-				.Where(Restrictions.EqProperty(Projections.Property<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(x => x.ClientVersion), ProductVersionProjection))
-				.Select(Projections.Count<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(x => x.Id));
-			QueryOver<BRAVEBEX.Inside.Domain.Production.UpdateRequest> UniqueIpsSubquery = QueryOver.Of<BRAVEBEX.Inside.Domain.Production.UpdateRequest>()
+				.Where(Restrictions.EqProperty(Projections.Property<UpdateRequest>(x => x.ClientVersion), ProductVersionProjection))
+				.Select(Projections.Count<UpdateRequest>(x => x.Id));
+			QueryOver<UpdateRequest> UniqueIpsSubquery = QueryOver.Of<UpdateRequest>()
 				.Where(x => x.Product == productVersionAlias.Product)
 				.Where(x => x.Modification == null && productVersionAlias.Modification == null || x.Modification == productVersionAlias.Modification)
-				.Where(Restrictions.EqProperty(Projections.Property<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(x => x.ClientVersion), ProductVersionProjection))
-				.Select(Projections.CountDistinct<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(x => x.ClientIp));
-			QueryOver<BRAVEBEX.Inside.Domain.Production.UpdateRequest> UniqueSerialsSubquery = QueryOver.Of<BRAVEBEX.Inside.Domain.Production.UpdateRequest>()
+				.Where(Restrictions.EqProperty(Projections.Property<UpdateRequest>(x => x.ClientVersion), ProductVersionProjection))
+				.Select(Projections.CountDistinct<UpdateRequest>(x => x.ClientIp));
+			QueryOver<UpdateRequest> UniqueSerialsSubquery = QueryOver.Of<UpdateRequest>()
 				.Where(x => x.Product == productVersionAlias.Product)
 				.Where(x => x.Modification == null && productVersionAlias.Modification == null || x.Modification == productVersionAlias.Modification)
-				.Where(Restrictions.EqProperty(Projections.Property<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(x => x.ClientVersion), ProductVersionProjection))
-				.Select(Projections.CountDistinct<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(x => x.Serial));
+				.Where(Restrictions.EqProperty(Projections.Property<UpdateRequest>(x => x.ClientVersion), ProductVersionProjection))
+				.Select(Projections.CountDistinct<UpdateRequest>(x => x.Serial));
 
 			// Search matches the modification and the formatted version string, so typing "2.1"
 			// finds versions shown that way.
@@ -129,9 +129,9 @@ namespace ClientManager.Journal.ViewModels.Production
 				.Select(x => x.VersionBuild).WithAlias(() => resultAlias.VersionBuild)
 				.Select(x => x.VersionRevision).WithAlias(() => resultAlias.VersionRevision)
 				.Select(x => x.Comment).WithAlias(() => resultAlias.Comment)
-				.SelectSubQuery<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(RequestsCountSubquery).WithAlias(() => resultAlias.RequestsCount)
-				.SelectSubQuery<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(UniqueIpsSubquery).WithAlias(() => resultAlias.UniqueIps)
-				.SelectSubQuery<BRAVEBEX.Inside.Domain.Production.UpdateRequest>(UniqueSerialsSubquery).WithAlias(() => resultAlias.UniqueSerials)
+				.SelectSubQuery<UpdateRequest>(RequestsCountSubquery).WithAlias(() => resultAlias.RequestsCount)
+				.SelectSubQuery<UpdateRequest>(UniqueIpsSubquery).WithAlias(() => resultAlias.UniqueIps)
+				.SelectSubQuery<UpdateRequest>(UniqueSerialsSubquery).WithAlias(() => resultAlias.UniqueSerials)
 				)
 			.TransformUsing(Transformers.AliasToBean<ProductVersionJournalNode>())
 			.OrderBy(x => x.Date).Desc

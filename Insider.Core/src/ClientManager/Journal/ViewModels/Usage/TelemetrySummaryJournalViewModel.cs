@@ -106,11 +106,11 @@ namespace ClientManager.Journal.ViewModels.Usage
 						};
 						result.Add(node);
 					}
-					// SessionUsed counts telemetry records containing the action, while TolalCount
+					// SessionUsed counts telemetry records containing the action, while TotalCount
 					// sums its counter values: two records with 3 and 5 give 2 sessions and 8
 					// uses.
 					node.SessionUsed++;
-					node.TolalCount += action.Value;
+					node.TotalCount += action.Value;
 					// Records without an address or OS still count toward totals but are left out
 					// of the IP and OS breakdowns.
 					if (!String.IsNullOrEmpty(telemetry.IpAddress)) {
@@ -125,7 +125,7 @@ namespace ClientManager.Journal.ViewModels.Usage
 				}
 			}
 			// Sorted by total count, largest first.
-			result.Sort((x, y) => y.TolalCount.CompareTo(x.TolalCount));
+			result.Sort((x, y) => y.TotalCount.CompareTo(x.TotalCount));
 			return result;
 		}
 	}
@@ -133,13 +133,13 @@ namespace ClientManager.Journal.ViewModels.Usage
 	public class TelemetrySummaryJournalNode {
 		public int Id { get; set; }
 		public string Action { get; set; }
-		public int TolalCount { get;set; }
+		public int TotalCount { get;set; }
 		public int SessionUsed { get; set; }
 		/// <summary>
 		/// With SessionUsed at zero this gives NaN or infinity rather than throwing; GetNodes never
 		/// adds a node before its first increment.
 		/// </summary>
-		public float AvgCount { get { return (float)TolalCount / SessionUsed; } }
+		public float AvgCount { get { return (float)TotalCount / SessionUsed; } }
 		public Dictionary<string, int> UniqIP = new Dictionary<string, int>();
 		public Dictionary <string,int> UniqOS = new Dictionary<string, int>();
 	}

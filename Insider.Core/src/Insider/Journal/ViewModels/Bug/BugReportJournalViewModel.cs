@@ -145,14 +145,14 @@ namespace Insider.Journal.ViewModels.Bug
 
 			var changeStatusAction = new JournalAction<BugReportJournalNode>(
 				"Изменить статус",
-				(selected) => OpenChangeStatus(selected.Cast<BugReportJournalNode>().ToArray()),
+				(selected) => OpenChangeStatus(selected.ToArray()),
 				(selected) => selected.Any(),
 				(selected) => true);
 			ButtonActionsViewModel.AddAction(changeStatusAction);
 
 			var markAsFixedAction = new JournalAction<BugReportJournalNode>(
 				"Исправлено",
-				(selected) => OpenMarkAsFixed(selected.Cast<BugReportJournalNode>().ToArray()),
+				(selected) => OpenMarkAsFixed(selected.ToArray()),
 				(selected) => selected.Any(),
 				(selected) => true);
 			ButtonActionsViewModel.AddAction(markAsFixedAction);
@@ -179,8 +179,8 @@ namespace Insider.Journal.ViewModels.Bug
 			var ids = nodes.Select(n => n.Id).ToArray();
 			var reports = UoW.GetAll<BugReport>().Where(b => ids.Contains(b.Id)).ToArray();
 
-			var changeStatusPage = NavigationManager.OpenViewModel<MarkAsFixedViewModel, BugReport[]>(this, reports);
-			changeStatusPage.PageClosed += (sender, args) =>
+			var markAsFixedPage = NavigationManager.OpenViewModel<MarkAsFixedViewModel, BugReport[]>(this, reports);
+			markAsFixedPage.PageClosed += (sender, args) =>
 			{
 				if(args.CloseSource == CloseSource.Save)
 					Refresh();

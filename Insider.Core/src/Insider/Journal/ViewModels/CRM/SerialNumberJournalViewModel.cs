@@ -51,11 +51,11 @@ namespace Insider.Journal.ViewModels.CRM
 			base(unitOfWorkFactory, navigationManager, changeWatcher, deleteEntityService, currentPermissionService)
 		{
 			this.decoder = decoder ?? throw new ArgumentNullException(nameof(decoder));
-			var w = Stopwatch.StartNew();
+			var stopwatch = Stopwatch.StartNew();
 			// Products and their editions are read once here, so edition names come from this
 			// snapshot for as long as the journal is open.
 			products = productRepository.GetProducts(UoW);
-			logger.Debug($"SerialNumberJournalViewModel: продукты и редакции загружены за {w.Elapsed.TotalMilliseconds:F0} мс, продуктов: {products.Count}.");
+			logger.Debug($"SerialNumberJournalViewModel: продукты и редакции загружены за {stopwatch.Elapsed.TotalMilliseconds:F0} мс, продуктов: {products.Count}.");
 			// Decoding runs after each load rather than in SQL, since the limits are only inside
 			// the number string.
 			DataLoader.PostLoadProcessingFunc = PostLoadProcessing;

@@ -37,9 +37,8 @@ namespace Insider.Journal.ViewModels.Cloud
 			ILifetimeScope autofacScope,
 			IUnitOfWorkFactory unitOfWorkFactory = null) : base(journalViewModel, unitOfWorkFactory)
 		{
-			// journalViewModel must also implement IDialogViewModel, or this cast throws
-			// InvalidCastException. The entry uses the filter's own unit of work.
-			var builder = new CommonEEVMBuilderFactory<CloudUserFilterViewModel> ((IDialogViewModel)journalViewModel, this, this.UoW, navigation, autofacScope);
+			// The entry uses the filter's own unit of work.
+			var builder = new CommonEEVMBuilderFactory<CloudUserFilterViewModel> (journalViewModel, this, this.UoW, navigation, autofacScope);
 
 			AccountEntry = builder.ForProperty(x => x.Account).MakeByType().Finish();
 		}

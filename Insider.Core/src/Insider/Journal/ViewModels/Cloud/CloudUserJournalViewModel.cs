@@ -23,7 +23,7 @@ namespace Insider.Journal.ViewModels.Cloud
 {
 	public class CloudUserJournalViewModel : EntityJournalViewModelBase<CloudUser, Insider.ViewModels.Cloud.CloudUserViewModel, CloudUserJournalNode>
 	{
-		#region Modeles
+		#region Models
 
 		private readonly PhoneFormatter phoneFormatter;
 		
@@ -40,7 +40,7 @@ namespace Insider.Journal.ViewModels.Cloud
 			PhoneFormatter phoneFormatter,
 			IUnitOfWorkFactory unitOfWorkFactory,
 			IEntityChangeWatcher changeWatcher,
-			QS.Navigation.INavigationManager navigationManager,
+			INavigationManager navigationManager,
 			ILifetimeScope autofacScope,
 			IDeleteEntityService deleteEntityService = null,
 			ICurrentPermissionService currentPermissionService = null
@@ -89,7 +89,7 @@ namespace Insider.Journal.ViewModels.Cloud
 
 			return query
 				.Left.JoinAlias(x => x.Account, () => accountAlias)
-				.Left.JoinAlias(x => x.Сlient, () => clientAlias)
+				.Left.JoinAlias(x => x.Client, () => clientAlias)
 				.JoinEntityAlias(() => sessionAlias, () => sessionAlias.User.Id == userAlias.Id, JoinType.LeftOuterJoin)
 				.SelectList((list) => list
 					.SelectGroup(x => x.Id).WithAlias(() => resultAlias.Id)
@@ -141,7 +141,7 @@ namespace Insider.Journal.ViewModels.Cloud
 				}
 				if(dayDiff <= 365) {
 					var t = (dayDiff - 180) / (365 - 180);
-					var r = (int)(255);
+					var r = 255;
 					var g = (int)(100 - t * 100);
 					return $"#{r:X2}{g:X2}00";
 				}

@@ -42,14 +42,14 @@ namespace Insider.Journal.ViewModels.Cloud
 
 		protected IQueryOver<CloudSession> ItemsQuery(IUnitOfWork uow)
 		{
-			CloudSession cloudSession = null;
+			CloudSession sessionAlias = null;
 
             SessionsJournalNode resultAlias = null;
             CloudUser userAlias = null;
 			Database databaseAlias = null;
 			Account accountAlias = null;
 
-			var query = uow.Session.QueryOver(() => cloudSession);
+			var query = uow.Session.QueryOver(() => sessionAlias);
 			// Account and database are matched by Id only, so just the selected entities'
 			// identifiers reach the query.
 			if (Filter.Account != null)
@@ -70,7 +70,7 @@ namespace Insider.Journal.ViewModels.Cloud
 			// below, which is in place before the query runs.
 			query.Where (GetSearchCriterion (
 					() => userAlias.Name,
-					() => cloudSession.SessionId
+					() => sessionAlias.SessionId
 				));
 
 			// Left joins keep sessions without a user, database or account, and those columns come

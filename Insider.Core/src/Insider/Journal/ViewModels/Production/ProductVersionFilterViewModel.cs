@@ -15,23 +15,21 @@ namespace Insider.Journal.ViewModels.Production
 	{
 		public ProductVersionFilterViewModel(IJournalViewModel journalViewModel, INavigationManager navigation, ILifetimeScope autofacScope, IUnitOfWorkFactory unitOfWorkFactory = null) : base(journalViewModel, unitOfWorkFactory)
 		{
-			// The journal must also implement IDialogViewModel, or this cast throws
-			// InvalidCastException. The builder uses the unit of work set up by the base
-			// constructor.
-			CommonEEVMBuilderFactory<ProductVersionFilterViewModel> builder = new CommonEEVMBuilderFactory<ProductVersionFilterViewModel>((IDialogViewModel)journalViewModel, this, UoW, navigation, autofacScope);
+			// The builder uses the unit of work set up by the base constructor.
+			CommonEEVMBuilderFactory<ProductVersionFilterViewModel> builder = new CommonEEVMBuilderFactory<ProductVersionFilterViewModel>(journalViewModel, this, UoW, navigation, autofacScope);
 
 			// Choosing an entity in this entry writes it to Product, which raises change
 			// notification through SetField.
 			ProductEntry = builder.ForProperty(x => x.Product).MakeByType().Finish();
 		}
 
-		BRAVEBEX.Inside.Domain.Production.Product product;
-		public virtual BRAVEBEX.Inside.Domain.Production.Product Product {
+		Product product;
+		public virtual Product Product {
 			get => product;
-			set => SetField<BRAVEBEX.Inside.Domain.Production.Product>(ref product, value);
+			set => SetField(ref product, value);
 		}
 
-		public EntityEntryViewModel<BRAVEBEX.Inside.Domain.Production.Product> ProductEntry { get; private set; }
+		public EntityEntryViewModel<Product> ProductEntry { get; private set; }
 
 		DateTime? startDate;
 		public virtual DateTime? StartDate {

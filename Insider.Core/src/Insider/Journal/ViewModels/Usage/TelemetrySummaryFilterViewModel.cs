@@ -39,7 +39,7 @@ namespace Insider.Journal.ViewModels.Usage
 				if(SetField(ref product, value, () => Product)) {
 					// Sorted by parsed Version rather than by string, so "1.10" comes after "1.9";
 					// a stored version string that does not parse sorts first.
-					Versions = telemetryRepository.GetProductVerions(UoW, Product).OrderBy(x => Version.TryParse(x, out var parsed) ? parsed : null).ToList();
+					Versions = telemetryRepository.GetProductVersions(UoW, Product).OrderBy(x => Version.TryParse(x, out var parsed) ? parsed : null).ToList();
 					OnPropertyChanged(() => SensitiveVersion);
 					OnPropertyChanged(() => Versions);
 					// The old product's range must not carry over. Clearing the text also clears

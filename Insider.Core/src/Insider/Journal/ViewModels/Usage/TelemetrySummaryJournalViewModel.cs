@@ -137,10 +137,10 @@ namespace Insider.Journal.ViewModels.Usage
 						result.Add(node);
 					}
 
-					// SessionUsed counts rows containing the action and TolalCount sums its
+					// SessionUsed counts rows containing the action and TotalCount sums its
 					// counts. The IP and OS maps count rows per address or system.
 					node.SessionUsed++;
-					node.TolalCount += action.Value;
+					node.TotalCount += action.Value;
 					if(!String.IsNullOrEmpty(item.IpAddress)) {
 						if(!node.UniqIP.ContainsKey(item.IpAddress)) {
 							node.UniqIP.Add(item.IpAddress, 0);
@@ -158,7 +158,7 @@ namespace Insider.Journal.ViewModels.Usage
 			}
 
 			// Largest total first.
-			result.Sort((x, y) => y.TolalCount.CompareTo(x.TolalCount));
+			result.Sort((x, y) => y.TotalCount.CompareTo(x.TotalCount));
 			return result;
 		}
 	}
@@ -168,14 +168,14 @@ namespace Insider.Journal.ViewModels.Usage
 		public int Id { get; set; }
 
 		public string Action { get; set; }
-		public int TolalCount { get; set; }
+		public int TotalCount { get; set; }
 		public int SessionUsed { get; set; }
 
 		/// <summary>
 		/// Every built node has SessionUsed of at least 1. For example, 10 uses over 3 sessions
 		/// gives about 3.33.
 		/// </summary>
-		public float AvgCount => (float)TolalCount / SessionUsed;
+		public float AvgCount => (float)TotalCount / SessionUsed;
 
 		public Dictionary<string, int> UniqIP = new Dictionary<string, int>();
 		public Dictionary<string, int> UniqOS = new Dictionary<string, int>();

@@ -39,7 +39,7 @@ namespace ClientManager.Journal.Filter.ViewModels.Usage
 				if(SetField(ref product, value)) {
 					// Sorted by parsed Version; a name that is not a dotted numeric version
 					// sorts first.
-					Versions = telemetryRepository.GetProductVerions(UoW, Product)
+					Versions = telemetryRepository.GetProductVersions(UoW, Product)
 						.OrderBy(x => Version.TryParse(x, out var parsed) ? parsed : null)
 						.ToList();
 					OnPropertyChanged(nameof(SensitiveVersion));
